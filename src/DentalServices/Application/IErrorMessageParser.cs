@@ -1,0 +1,6 @@
+namespace DentalServices.Application;
+
+public interface IErrorMessageParser
+{
+	string GetInfoFromErrorMessage(string msg);
+}

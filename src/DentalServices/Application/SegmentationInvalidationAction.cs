@@ -1,0 +1,7 @@
+namespace DentalServices.Application;
+
+public enum SegmentationInvalidationAction
+{
+	OnlyCancelRunningTasks,
+	CancelRunningTasksAndScheduleSegmentationForAsSoonAsPossible
+}

@@ -1,0 +1,300 @@
+#pragma warning disable 1591, 0612, 3021, 8981
+#region Designer generated code
+
+using pb = global::Google.Protobuf;
+using pbc = global::Google.Protobuf.Collections;
+using pbr = global::Google.Protobuf.Reflection;
+using scg = global::System.Collections.Generic;
+namespace Solveren.Rpc.Ai.Crowngeneration.V2 {
+
+  /// <summary>Holder for reflection information generated from solveren/rpc/ai/crowngeneration.v2.proto</summary>
+  public static partial class CrowngenerationV2Reflection {
+
+    #region Descriptor
+    /// <summary>
+    /// This field is assigned only in the static constructor and never reassigned afterwards. It is
+    /// null only while that constructor is still running, before the FromGeneratedCode call
+    /// returns.
+    /// </summary>
+    private static pbr::FileDescriptor descriptor;
+
+    /// <summary>
+    /// Returns the file descriptor for this file, including its message, enum and service
+    /// definitions. Other descriptor files that import this one must read this property when
+    /// building their own dependency arrays. Reading it forces the static constructor to complete
+    /// first.
+    /// </summary>
+    public static pbr::FileDescriptor Descriptor {
+      // This always returns the same instance. Code that relies on reference equality of
+      // descriptors can compare it directly.
+      get { return descriptor; }
+    }
+    #endregion
+
+    #region Static constructor
+    /// <summary>
+    /// The runtime runs this static constructor once, under its own lock, before the first access
+    /// to any static member of the class. Concurrent first readers of Descriptor therefore all wait
+    /// for the single build and see the same instance. The constructor has no retry: if it throws,
+    /// the type remains unusable for the life of the process.
+    /// </summary>
+    static CrowngenerationV2Reflection() {
+      // The bytes are a serialized FileDescriptorProto. The string pieces are joined in the order
+      // shown, and a change to any piece or to the order corrupts the whole message.
+      // FromBase64String throws FormatException if the joined text is not valid Base64, for
+      // example when its length is not a multiple of four. A payload that decodes but is not a
+      // valid descriptor fails in FromGeneratedCode instead. The type names embedded in the data
+      // must line up with the CLR types registered below.
+      byte[] descriptorData = global::System.Convert.FromBase64String(
+          string.Concat(
+            "CiNleG8vcnBjL2FpL2Nyb3duZ2VuZXJhdGlvbi52Mi5wcm90bxIdZXhvLnJw",
+            "Yy5haS5jcm93bmdlbmVyYXRpb24udjIaG2dvb2dsZS9wcm90b2J1Zi9lbXB0",
+            "eS5wcm90bxoeZ29vZ2xlL3Byb3RvYnVmL2R1cmF0aW9uLnByb3RvGh9nb29n",
+            "bGUvcHJvdG9idWYvdGltZXN0YW1wLnByb3RvGhJleG8vcnBjL3Jvb3QucHJv",
+            "dG8aJGV4by9ycGMvYWkvc2VnbWVudGF0aW9uLmNvbW1vbi5wcm90bxonZXhv",
+            "L3JwYy9haS9jcm93bmdlbmVyYXRpb24uY29tbW9uLnByb3RvGilleG8vcnBj",
+            "L2FpL21pZGFzc2VnbWVudGF0aW9uLmNvbW1vbi5wcm90bxoXZXhvL3JwYy9y",
+            "ZXN0b3BsYW4ucHJvdG8i1wYKG011bHRpQ3Jvd25HZW5lcmF0aW9uUmVxdWVz",
+            "dBIsChJ1cHBlcl9qYXdfbWVzaF9rZXkYASABKAsyEC5leG8ucnBjLk1lc2hL",
+            "ZXkSLAoSbG93ZXJfamF3X21lc2hfa2V5GAIgASgLMhAuZXhvLnJwYy5NZXNo",
+            "S2V5EkEKDXRvb3RoX2NvbmZpZ3MYAyADKAsyKi5leG8ucnBjLmFpLmNyb3du",
+            "Z2VuZXJhdGlvbi52Mi5Ub290aENvbmZpZxI+CghtZXRhZGF0YRgEIAEoCzIs",
+            "LmV4by5ycGMuYWkuc2VnbWVudGF0aW9uLmNvbW1vbi5TY2FuTWV0YWRhdGES",
+            "RgoNY2FjaGVfY29udHJvbBgFIAEoDjIvLmV4by5ycGMuYWkuY3Jvd25nZW5l",
+            "cmF0aW9uLmNvbW1vbi5DYWNoZUNvbnRyb2wSPgoJbW9ja19tb2RlGAYgASgO",
+            "MisuZXhvLnJwYy5haS5jcm93bmdlbmVyYXRpb24uY29tbW9uLk1vY2tNb2Rl",
+            "Ek4KEXNlZ21lbnRhdGlvbl9tb2RlGAcgASgOMjMuZXhvLnJwYy5haS5jcm93",
+            "bmdlbmVyYXRpb24uY29tbW9uLlNlZ21lbnRhdGlvbk1vZGUSYQojYWRkaXRp",
+            "b25hbF9taWRhc19zZWdtZW50YXRpb25faW5wdXQYDyABKAsyNC5leG8ucnBj",
+            "LmFpLm1pZGFzc2VnbWVudGF0aW9uLmNvbW1vbi5BZGRpdGlvbmFsSW5wdXQS",
+            "HwoXY29udGludWVfb25fY3Jvd25fZXJyb3IYECABKAgSIwoDaWlkGBEgASgL",
+            "MhYuZXhvLnJwYy5yZXN0b3BsYW4uSWlkEkEKDWZlYXR1cmVfZmxhZ3MYEiAD",
+            "KAsyKi5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlvbi52Mi5GZWF0dXJlRmxh",
+            "ZxI+CgtjYXNlX2xhYmVscxgTIAEoCzIpLmV4by5ycGMuYWkuY3Jvd25nZW5l",
+            "cmF0aW9uLnYyLkNhc2VMYWJlbHMSVQoPZXhwb3J0X2JlaGF2aW9yGBQgASgO",
+            "MjwuZXhvLnJwYy5haS5jcm93bmdlbmVyYXRpb24udjIuQ3Jvd25HZW5lcmF0",
+            "aW9uRXhwb3J0QmVoYXZpb3IiaQoLRmVhdHVyZUZsYWcSFAoMZmVhdHVyZV9u",
+            "YW1lGAEgASgJEkQKDmZlYXR1cmVfc3RhdHVzGAIgASgOMiwuZXhvLnJwYy5h",
+            "aS5jcm93bmdlbmVyYXRpb24udjIuRmVhdHVyZVN0YXR1cyJlChBDcmVhdGVK",
+            "b2JSZXF1ZXN0EksKB3JlcXVlc3QYASABKAsyOi5leG8ucnBjLmFpLmNyb3du",
+            "Z2VuZXJhdGlvbi52Mi5NdWx0aUNyb3duR2VuZXJhdGlvblJlcXVlc3RKBAgC",
+            "EAMiSwoNR2V0Sm9iUmVxdWVzdBIOCgZqb2JfaWQYASABKAkSKgoHdGltZW91",
+            "dBgCIAEoCzIZLmdvb2dsZS5wcm90b2J1Zi5EdXJhdGlvbiKKAQoRQ3JlYXRl",
+            "Sm9iUmVzcG9uc2USPgoDam9iGAEgASgLMjEuZXhvLnJwYy5haS5jcm93bmdl",
+            "bmVyYXRpb24udjIuQ3Jvd25HZW5lcmF0aW9uSm9iEjUKEmVzdGltYXRlZF9k",
+            "dXJhdGlvbhgCIAEoCzIZLmdvb2dsZS5wcm90b2J1Zi5EdXJhdGlvbiJNCgtK",
+            "b2JSZXNwb25zZRI+CgNqb2IYASABKAsyMS5leG8ucnBjLmFpLmNyb3duZ2Vu",
+            "ZXJhdGlvbi52Mi5Dcm93bkdlbmVyYXRpb25Kb2IiIwoQQ2FuY2VsSm9iUmVx",
+            "dWVzdBIPCgdqb2JfaWRzGAEgAygJItkBChFDYW5jZWxKb2JSZXNwb25zZRJX",
+            "Cgxqb2Jfc3RhdHVzZXMYASADKAsyQS5leG8ucnBjLmFpLmNyb3duZ2VuZXJh",
+            "dGlvbi52Mi5DYW5jZWxKb2JSZXNwb25zZS5Kb2JTdGF0dXNlc0VudHJ5GmsK",
+            "EEpvYlN0YXR1c2VzRW50cnkSCwoDa2V5GAEgASgJEkYKBXZhbHVlGAIgASgO",
+            "MjcuZXhvLnJwYy5haS5jcm93bmdlbmVyYXRpb24udjIuQ3Jvd25HZW5lcmF0",
+            "aW9uSm9iU3RhdHVzOgI4ASLFAgoSQ3Jvd25HZW5lcmF0aW9uSm9iEgoKAmlk",
+            "GAEgASgJEkcKBnN0YXR1cxgCIAEoDjI3LmV4by5ycGMuYWkuY3Jvd25nZW5l",
+            "cmF0aW9uLnYyLkNyb3duR2VuZXJhdGlvbkpvYlN0YXR1cxJKCgdyZXN1bHRz",
+            "GAMgAygLMjkuZXhvLnJwYy5haS5jcm93bmdlbmVyYXRpb24udjIuTXVsdGlD",
+            "cm93bkdlbmVyYXRpb25SZXN1bHQSSwoHcmVxdWVzdBgEIAEoCzI6LmV4by5y",
+            "cGMuYWkuY3Jvd25nZW5lcmF0aW9uLnYyLk11bHRpQ3Jvd25HZW5lcmF0aW9u",
+            "UmVxdWVzdBIMCgRpbmZvGAUgASgJEhcKD2NsaWVudF9hcHBfbmFtZRgKIAEo",
+            "CRIaChJjbGllbnRfYXBwX3ZlcnNpb24YCyABKAki4AEKEUZpbmRDcm93bnNS",
+            "ZXF1ZXN0Ej4KC2Nhc2VfbGFiZWxzGAEgASgLMikuZXhvLnJwYy5haS5jcm93",
+            "bmdlbmVyYXRpb24udjIuQ2FzZUxhYmVscxIjCgl1cHBlcl9qYXcYAiABKAsy",
+            "EC5leG8ucnBjLk1lc2hLZXkSIwoJbG93ZXJfamF3GAMgASgLMhAuZXhvLnJw",
+            "Yy5NZXNoS2V5EkEKDXRvb3RoX2NvbmZpZ3MYBCADKAsyKi5leG8ucnBjLmFp",
+            "LmNyb3duZ2VuZXJhdGlvbi52Mi5Ub290aENvbmZpZyKpAQoKQ2FzZUxhYmVs",
+            "cxIgChhzY2FuX2RhdGFfaGFzaF9pbl9tZW1vcnkYASABKAkSJQodc2Nhbl9k",
+            "YXRhX2hhc2hfb3JpZ2luYWxfZmlsZXMYAiABKAkSFAoMcHJvamVjdF9ndWlk",
+            "GAMgASgJEhAKCG9yZGVyX2lkGAQgASgJEhQKDHBhdGllbnRfZ3VpZBgFIAEo",
+            "CRIUCgxwcm9qZWN0X25hbWUYBiABKAkivwIKEkZpbmRDcm93bnNSZXNwb25z",
+            "ZRJJCgVjYXNlcxgBIAMoCzI6LmV4by5ycGMuYWkuY3Jvd25nZW5lcmF0aW9u",
+            "LnYyLkZpbmRDcm93bnNSZXNwb25zZS5DYXNlSW5mbxI/CgRqb2JzGAIgAygL",
+            "MjEuZXhvLnJwYy5haS5jcm93bmdlbmVyYXRpb24udjIuQ3Jvd25HZW5lcmF0",
+            "aW9uSm9iGpwBCghDYXNlSW5mbxIPCgdjYXNlX2lkGAEgASgJEkoKB3Jlc3Vs",
+            "dHMYAiADKAsyOS5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlvbi52Mi5NdWx0",
+            "aUNyb3duR2VuZXJhdGlvblJlc3VsdBIXCg9jbGllbnRfYXBwX25hbWUYCiAB",
+            "KAkSGgoSY2xpZW50X2FwcF92ZXJzaW9uGAsgASgJIokHCgtUb290aENvbmZp",
+            "ZxIuChBtaXNzaW5nX3Rvb3RoX25vGAEgASgLMhQuZXhvLnJwYy5Ub290aE51",
+            "bWJlchJJCgZjb25maWcYAiABKAsyOS5leG8ucnBjLmFpLmNyb3duZ2VuZXJh",
+            "dGlvbi52Mi5NdWx0aUNyb3duR2VuZXJhdGlvbkNvbmZpZxIwChRwcmVwYXJh",
+            "dGlvbl9tZXNoX2tleRgDIAEoCzIQLmV4by5ycGMuTWVzaEtleUgAEk4KEnBy",
+            "ZXBhcmF0aW9uX2RldGFpbBgOIAEoCzIwLmV4by5ycGMuYWkuY3Jvd25nZW5l",
+            "cmF0aW9uLnYyLlByZXBhcmF0aW9uRGV0YWlsSAASNAoVY3Jvd25fYm90dG9t",
+            "X21lc2hfa2V5GAQgASgLMhAuZXhvLnJwYy5NZXNoS2V5SAGIAQESOQoabWlu",
+            "aW11bV90aGlja25lc3NfbWVzaF9rZXkYBSABKAsyEC5leG8ucnBjLk1lc2hL",
+            "ZXlIAogBARIfChJyZWNvbnN0cnVjdGlvblR5cGUYBiABKAlIA4gBARIYCgtp",
+            "bXBsYW50VHlwZRgHIAEoCUgEiAEBEi0KC21hcmdpbl9saW5lGAggASgLMhMu",
+            "ZXhvLnJwYy5MaW5lU3RyaW5nSAWIAQESRQoMbWlzc2luZ190eXBlGAkgASgO",
+            "Mi8uZXhvLnJwYy5haS5jcm93bmdlbmVyYXRpb24udjIuTWlzc2luZ1Rvb3Ro",
+            "VHlwZRIsChJwcmVfZXhpc3RpbmdfY3Jvd24YCiABKAsyEC5leG8ucnBjLk1l",
+            "c2hLZXkSHAoUaGFzX21lc2lhbF9jb25uZWN0b3IYCyABKAgSSAoOaW1wbGFu",
+            "dF9kZXRhaWwYDCABKAsyMC5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlvbi52",
+            "Mi5JbXBsYW50RGV0YWlsRGF0YRIfChdyZXNpZHVhbF9kZW50aXRpb25fdHlw",
+            "ZRgNIAEoCRIlCh12aXJ0dWFsX3Rvb3RoX2V4dHJhY3Rpb25fdHlwZRgPIAEo",
+            "CUINCgtwcmVwYXJhdGlvbkIYChZfY3Jvd25fYm90dG9tX21lc2hfa2V5Qh0K",
+            "G19taW5pbXVtX3RoaWNrbmVzc19tZXNoX2tleUIVChNfcmVjb25zdHJ1Y3Rp",
+            "b25UeXBlQg4KDF9pbXBsYW50VHlwZUIOCgxfbWFyZ2luX2xpbmUijQEKEVBy",
+            "ZXBhcmF0aW9uRGV0YWlsEi4KFHByZXBhcmF0aW9uX21lc2hfa2V5GAEgASgL",
+            "MhAuZXhvLnJwYy5NZXNoS2V5EkgKEHByZXBhcmF0aW9uX3R5cGUYAiABKA4y",
+            "Li5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlvbi52Mi5QcmVwYXJhdGlvblR5",
+            "cGUigwEKEUltcGxhbnREZXRhaWxEYXRhEiUKDnNjcmV3X2xvY2F0aW9uGAEg",
+            "ASgLMg0uZXhvLnJwYy5WZWMzEioKE2luc2VydGlvbl9kaXJlY3Rpb24YAiAB",
+            "KAsyDS5leG8ucnBjLlZlYzMSGwoTYW5nbGVfbGltaXRfcmFkaWFucxgDIAEo",
+            "AiK5AwoaTXVsdGlDcm93bkdlbmVyYXRpb25Db25maWcSDQoFc3R5bGUYASAB",
+            "KAkSFQoNb2Zmc2V0X2Ftb3VudBgCIAEoAhIhChlyZXF1ZXN0ZWRfc3VyZmFj",
+            "ZV9kZXRhaWxzGAMgASgCEhEKCW1heF9kZXB0aBgEIAEoAhISCgpsZWZ0X2Rl",
+            "cHRoGAUgASgCEhMKC3JpZ2h0X2RlcHRoGAYgASgCEhoKEmRvX2FkYXB0X21h",
+            "eF9kZXB0aBgHIAEoCBInCh9kb19hcmVhbF9pbnRlcnByb3hpbWFsX2NvbnRh",
+            "Y3RzGAggASgCEh4KFnByZXBfbWF0X3N0cmVuZ3RoX2NoZXcYCSABKAISHwoX",
+            "cHJlcF9tYXRfc3RyZW5ndGhfc2lkZXMYCiABKAISHgoWZGlzdGFuY2VfdG9f",
+            "YW50YWdvbmlzdBgLIAEoAhIcChRkaXN0YW5jZV90b19uZWlnaGJvchgMIAEo",
+            "AhIPCgd2ZXJzaW9uGA0gASgFEhkKEWRvX2hpZ2hfcmVzX3N0eWxlGA4gASgI",
+            "EiYKHmVuZm9yY2VfaW50ZXJwcm94aW1hbF9jb250YWN0cxgPIAEoCCKwAQoc",
+            "TXVsdGlDcm93bkdlbmVyYXRpb25SZXNwb25zZRI4ChJvcGVyYXRpb25fcHJv",
+            "Z3Jlc3MYASABKAsyGi5leG8ucnBjLk9wZXJhdGlvblByb2dyZXNzSAASSwoG",
+            "cmVzdWx0GAIgASgLMjkuZXhvLnJwYy5haS5jcm93bmdlbmVyYXRpb24udjIu",
+            "TXVsdGlDcm93bkdlbmVyYXRpb25SZXN1bHRIAEIJCgdjb250ZW50IpEEChpN",
+            "dWx0aUNyb3duR2VuZXJhdGlvblJlc3VsdBJLCg9nZW5lcmF0aW9uX3N0ZXAY",
+            "ASABKA4yMi5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlvbi52Mi5Dcm93bkdl",
+            "bmVyYXRpb25TdGVwEi0KD21pc3NpbmdfdG9vdGhObxgDIAEoCzIULmV4by5y",
+            "cGMuVG9vdGhOdW1iZXISKQoPb3V0cHV0X21lc2hfa2V5GAIgASgLMhAuZXhv",
+            "LnJwYy5NZXNoS2V5EhgKEG91dHB1dF9pbmZvX2pzb24YBCABKAkSVwoRZXJy",
+            "b3JfaW5mb3JtYXRpb24YBSABKAsyPC5leG8ucnBjLmFpLmNyb3duZ2VuZXJh",
+            "dGlvbi52Mi5Dcm93blByb3Bvc2FsRXJyb3JJbmZvcm1hdGlvbhI0ChJtYXJn",
+            "aW5fbGluZV9zcGxpbmUYBiABKAsyEy5leG8ucnBjLkxpbmVTdHJpbmdIAIgB",
+            "ARISCgpyZXF1ZXN0X2lkGAcgASgJEkkKBmNvbmZpZxgIIAEoCzI5LmV4by5y",
+            "cGMuYWkuY3Jvd25nZW5lcmF0aW9uLnYyLk11bHRpQ3Jvd25HZW5lcmF0aW9u",
+            "Q29uZmlnEi0KCXRpbWVzdGFtcBgJIAEoCzIaLmdvb2dsZS5wcm90b2J1Zi5U",
+            "aW1lc3RhbXBCFQoTX21hcmdpbl9saW5lX3NwbGluZSJ5Ch1Dcm93blByb3Bv",
+            "c2FsRXJyb3JJbmZvcm1hdGlvbhJBCgplcnJvcl90eXBlGAEgASgOMi0uZXhv",
+            "LnJwYy5haS5jcm93bmdlbmVyYXRpb24udjIuQ3Jvd25FcnJvclR5cGUSFQoN",
+            "ZXJyb3JfbWVzc2FnZRgCIAEoCSL1AwomUmVwb3J0Q3Jvd25HZW5lcmF0aW9u",
+            "RmVlZGJhY2tSZXF1ZXN0VjISIwobY3Jvd25fZ2VuZXJhdGlvbl9yZXF1ZXN0",
+            "X2lkGAEgASgJEjEKEnVwcGVyX2phd19tZXNoX2tleRgCIAEoCzIQLmV4by5y",
+            "cGMuTWVzaEtleUgAiAEBEjEKEmxvd2VyX2phd19tZXNoX2tleRgDIAEoCzIQ",
+            "LmV4by5ycGMuTWVzaEtleUgBiAEBEloKEmZlZWRiYWNrX3Blcl90b290aBgE",
+            "IAMoCzI+LmV4by5ycGMuYWkuY3Jvd25nZW5lcmF0aW9uLnYyLkNyb3duR2Vu",
+            "ZXJhdGlvbkZlZWRiYWNrUGVyVG9vdGgSIQoUb3JpZ2luYWxfdXNlX2Nhc2Vf",
+            "aWQYBSABKAlIAogBARIkChdvcmlnaW5hbF9yZXF1ZXN0X3JlYXNvbhgGIAEo",
+            "CUgDiAEBEiAKE2FkZGl0aW9uYWxfZmVlZGJhY2sYByABKAlIBIgBAUIVChNf",
+            "dXBwZXJfamF3X21lc2hfa2V5QhUKE19sb3dlcl9qYXdfbWVzaF9rZXlCFwoV",
+            "X29yaWdpbmFsX3VzZV9jYXNlX2lkQhoKGF9vcmlnaW5hbF9yZXF1ZXN0X3Jl",
+            "YXNvbkIWChRfYWRkaXRpb25hbF9mZWVkYmFjayKJBgofQ3Jvd25HZW5lcmF0",
+            "aW9uRmVlZGJhY2tQZXJUb290aBIuChBtaXNzaW5nX3Rvb3RoX25vGAEgASgL",
+            "MhQuZXhvLnJwYy5Ub290aE51bWJlchJWCg5hcHBsaWVkX2NvbmZpZxgCIAEo",
+            "CzI5LmV4by5ycGMuYWkuY3Jvd25nZW5lcmF0aW9uLnYyLk11bHRpQ3Jvd25H",
+            "ZW5lcmF0aW9uQ29uZmlnSACIAQESOwocaGFuZF9maW5pc2hlZF9jcm93bl9t",
+            "ZXNoX2tleRgDIAEoCzIQLmV4by5ycGMuTWVzaEtleUgBiAEBEikKDW9jY2x1",
+            "c2FsX2F4aXMYBCABKAsyDS5leG8ucnBjLlZlYzNIAogBARInCgttZXNpYWxf",
+            "YXhpcxgFIAEoCzINLmV4by5ycGMuVmVjM0gDiAEBEicKC2J1Y2NhbF9heGlz",
+            "GAYgASgLMg0uZXhvLnJwYy5WZWMzSASIAQESMwoUcHJlcGFyYXRpb25fbWVz",
+            "aF9rZXkYByABKAsyEC5leG8ucnBjLk1lc2hLZXlIBYgBARI0ChVjcm93bl9i",
+            "b3R0b21fbWVzaF9rZXkYCCABKAsyEC5leG8ucnBjLk1lc2hLZXlIBogBARI5",
+            "ChptaW5pbXVtX3RoaWNrbmVzc19tZXNoX2tleRgJIAEoCzIQLmV4by5ycGMu",
+            "TWVzaEtleUgHiAEBEjAKEWFudGFnb25pc3RfbWF0cml4GAogASgLMhAuZXhv",
+            "LnJwYy5NYXRyaXg0SAiIAQFCEQoPX2FwcGxpZWRfY29uZmlnQh8KHV9oYW5k",
+            "X2ZpbmlzaGVkX2Nyb3duX21lc2hfa2V5QhAKDl9vY2NsdXNhbF9heGlzQg4K",
+            "DF9tZXNpYWxfYXhpc0IOCgxfYnVjY2FsX2F4aXNCFwoVX3ByZXBhcmF0aW9u",
+            "X21lc2hfa2V5QhgKFl9jcm93bl9ib3R0b21fbWVzaF9rZXlCHQobX21pbmlt",
+            "dW1fdGhpY2tuZXNzX21lc2hfa2V5QhQKEl9hbnRhZ29uaXN0X21hdHJpeCJd",
+            "ChtHZXRTY2VuZUV4cG9ydFN0YXR1c1JlcXVlc3QSEgoKcmVxdWVzdF9pZBgB",
+            "IAEoCRIqCgd0aW1lb3V0GAIgASgLMhkuZ29vZ2xlLnByb3RvYnVmLkR1cmF0",
+            "aW9uInUKHEdldFNjZW5lRXhwb3J0U3RhdHVzUmVzcG9uc2USQAoGc3RhdHVz",
+            "GAEgASgOMjAuZXhvLnJwYy5haS5jcm93bmdlbmVyYXRpb24udjIuU2NlbmVF",
+            "eHBvcnRTdGF0dXMSEwoLcG9ydGFsX2xpbmsYAiABKAkqZAoNRmVhdHVyZVN0",
+            "YXR1cxIaChZGRUFUVVJFX1NUQVRVU19ERUZBVUxUEAASGgoWRkVBVFVSRV9T",
+            "VEFUVVNfRU5BQkxFRBABEhsKF0ZFQVRVUkVfU1RBVFVTX0RJU0FCTEVEEAIq",
+            "6gEKHUNyb3duR2VuZXJhdGlvbkV4cG9ydEJlaGF2aW9yEiwKKENST1dOX0dF",
+            "TkVSQVRJT05fRVhQT1JUX0JFSEFWSU9SX0RFRkFVTFQQABItCilDUk9XTl9H",
+            "RU5FUkFUSU9OX0VYUE9SVF9CRUhBVklPUl9ESVNBQkxFRBABEiwKKENST1dO",
+            "X0dFTkVSQVRJT05fRVhQT1JUX0JFSEFWSU9SX0VOQUJMRUQQAhI+CjpDUk9X",
+            "Tl9HRU5FUkFUSU9OX0VYUE9SVF9CRUhBVklPUl9XSVRIT1VUX1VTRVJfTk9U",
+            "SUZJQ0FUSU9OEAMqkwIKGENyb3duR2VuZXJhdGlvbkpvYlN0YXR1cxIrCidD",
+            "Uk9XTl9HRU5FUkFUSU9OX0pPQl9TVEFUVVNfVU5TUEVDSUZJRUQQABIkCiBD",
+            "Uk9XTl9HRU5FUkFUSU9OX0pPQl9TVEFUVVNfSURMRRABEicKI0NST1dOX0dF",
+            "TkVSQVRJT05fSk9CX1NUQVRVU19SVU5OSU5HEAISKQolQ1JPV05fR0VORVJB",
+            "VElPTl9KT0JfU1RBVFVTX0NPTVBMRVRFRBADEiUKIUNST1dOX0dFTkVSQVRJ",
+            "T05fSk9CX1NUQVRVU19FUlJPUhAEEikKJUNST1dOX0dFTkVSQVRJT05fSk9C",
+            "X1NUQVRVU19DQU5DRUxMRUQQBSrCBAoPUHJlcGFyYXRpb25UeXBlEhwKGFBS",
+            "RVBBUkFUSU9OX1RZUEVfVU5LTk9XThAAEhoKFlBSRVBBUkFUSU9OX1RZUEVf",
+            "Q1JPV04QARIhCh1QUkVQQVJBVElPTl9UWVBFX0FCVVRNRU5UX1RPUBACEiEK",
+            "HVBSRVBBUkFUSU9OX1RZUEVfSU5MQVlfQ0FWSVRZEAMSIwofUFJFUEFSQVRJ",
+            "T05fVFlQRV9TVE9DS19BQlVUTUVOVBAEEisKJ1BSRVBBUkFUSU9OX1RZUEVf",
+            "U1RPQ0tfQUJVVE1FTlRfU1VQUE9SVBAFEicKI1BSRVBBUkFUSU9OX1RZUEVf",
+            "U1RPQ0tfQUJVVE1FTlRfQ0FQEAYSIwofUFJFUEFSQVRJT05fVFlQRV9BQlVU",
+            "TUVOVF9TQ1JFVxAHEiUKIVBSRVBBUkFUSU9OX1RZUEVfQUJVVE1FTlRfU1VQ",
+            "UE9SVBAIEkAKPFBSRVBBUkFUSU9OX1RZUEVfQUJVVE1FTlRfU1VQUE9SVF9X",
+            "SVRIT1VUX1NDUkVXX0NIQU5ORUxfSE9MRRAJEicKI1BSRVBBUkFUSU9OX1RZ",
+            "UEVfQUJVVE1FTlRfSU5URVJGQUNFEAoSOQo1UFJFUEFSQVRJT05fVFlQRV9B",
+            "QlVUTUVOVF9JTVBMQU5UX1RSQU5TSVRJT05fQ09MTElERVIQCxJCCj5QUkVQ",
+            "QVJBVElPTl9UWVBFX0FCVVRNRU5UX0lNUExBTlRfVFJBTlNJVElPTl9QUkVf",
+            "TUlMTF9DT0xMSURFUhAMKrwBChBNaXNzaW5nVG9vdGhUeXBlEiUKIU1JU1NJ",
+            "TkdfVE9PVEhfVFlQRV9HRU5FUkFURV9DUk9XThAAEiUKIU1JU1NJTkdfVE9P",
+            "VEhfVFlQRV9FWElTVElOR19DUk9XThABEikKJU1JU1NJTkdfVE9PVEhfVFlQ",
+            "RV9SRVNJRFVBTF9ERU5USVRJT04QAhIvCitNSVNTSU5HX1RPT1RIX1RZUEVf",
+            "VklSVFVBTF9UT09USF9FWFRSQUNUSU9OEAMqswEKE0Nyb3duR2VuZXJhdGlv",
+            "blN0ZXASHwobQ1JPV05fR0VORVJBVElPTl9TVEVQX0NST1dOEAASMgouQ1JP",
+            "V05fR0VORVJBVElPTl9TVEVQX01JU1NJTkdfVE9PVEhfUFJFRElDVElPThAB",
+            "EiYKIkNST1dOX0dFTkVSQVRJT05fU1RFUF9GRUFUVVJFX0xJTkUQAhIfChtD",
+            "Uk9XTl9HRU5FUkFUSU9OX1NURVBfRVJST1IQAyqIAQoOQ3Jvd25FcnJvclR5",
+            "cGUSGQoVQ1JPV05fRVJST1JfVFlQRV9OT05FEAASIQodQ1JPV05fRVJST1Jf",
+            "VFlQRV9TRUdNRU5UQVRJT04QARIaChZDUk9XTl9FUlJPUl9UWVBFX0NST1dO",
+            "EAISHAoYQ1JPV05fRVJST1JfVFlQRV9VTktOT1dOEGQqvQEKEVNjZW5lRXhw",
+            "b3J0U3RhdHVzEh8KG1NDRU5FX0VYUE9SVF9TVEFUVVNfVU5LTk9XThAAEh8K",
+            "G1NDRU5FX0VYUE9SVF9TVEFUVVNfUEVORElORxABEiAKHFNDRU5FX0VYUE9S",
+            "VF9TVEFUVVNfQ09NUExFVEUQAhIgChxTQ0VORV9FWFBPUlRfU1RBVFVTX01P",
+            "RElGSUVEEAMSIgoeU0NFTkVfRVhQT1JUX1NUQVRVU19QUk9DRVNTSU5HEAQy",
+            "8wYKFkNyb3duR2VuZXJhdGlvblNlcnZpY2USjwEKEkdlbmVyYXRlTXVsdGlD",
+            "cm93bhI6LmV4by5ycGMuYWkuY3Jvd25nZW5lcmF0aW9uLnYyLk11bHRpQ3Jv",
+            "d25HZW5lcmF0aW9uUmVxdWVzdBo7LmV4by5ycGMuYWkuY3Jvd25nZW5lcmF0",
+            "aW9uLnYyLk11bHRpQ3Jvd25HZW5lcmF0aW9uUmVzcG9uc2UwARJ+Ch1SZXBv",
+            "cnRDcm93bkdlbmVyYXRpb25GZWVkYmFjaxJFLmV4by5ycGMuYWkuY3Jvd25n",
+            "ZW5lcmF0aW9uLnYyLlJlcG9ydENyb3duR2VuZXJhdGlvbkZlZWRiYWNrUmVx",
+            "dWVzdFYyGhYuZ29vZ2xlLnByb3RvYnVmLkVtcHR5Em4KCUNyZWF0ZUpvYhIv",
+            "LmV4by5ycGMuYWkuY3Jvd25nZW5lcmF0aW9uLnYyLkNyZWF0ZUpvYlJlcXVl",
+            "c3QaMC5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlvbi52Mi5DcmVhdGVKb2JS",
+            "ZXNwb25zZRJiCgZHZXRKb2ISLC5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlv",
+            "bi52Mi5HZXRKb2JSZXF1ZXN0GiouZXhvLnJwYy5haS5jcm93bmdlbmVyYXRp",
+            "b24udjIuSm9iUmVzcG9uc2UScQoKRmluZENyb3ducxIwLmV4by5ycGMuYWku",
+            "Y3Jvd25nZW5lcmF0aW9uLnYyLkZpbmRDcm93bnNSZXF1ZXN0GjEuZXhvLnJw",
+            "Yy5haS5jcm93bmdlbmVyYXRpb24udjIuRmluZENyb3duc1Jlc3BvbnNlEm4K",
+            "CUNhbmNlbEpvYhIvLmV4by5ycGMuYWkuY3Jvd25nZW5lcmF0aW9uLnYyLkNh",
+            "bmNlbEpvYlJlcXVlc3QaMC5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlvbi52",
+            "Mi5DYW5jZWxKb2JSZXNwb25zZRKPAQoUR2V0U2NlbmVFeHBvcnRTdGF0dXMS",
+            "Oi5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlvbi52Mi5HZXRTY2VuZUV4cG9y",
+            "dFN0YXR1c1JlcXVlc3QaOy5leG8ucnBjLmFpLmNyb3duZ2VuZXJhdGlvbi52",
+            "Mi5HZXRTY2VuZUV4cG9ydFN0YXR1c1Jlc3BvbnNlYgZwcm90bzM="));
+      descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
+          new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.EmptyReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.DurationReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Solveren.Rpc.RootReflection.Descriptor, global::Solveren.Rpc.Ai.Segmentation.Common.SegmentationCommonReflection.Descriptor, global::Solveren.Rpc.Ai.Crowngeneration.Common.CrowngenerationCommonReflection.Descriptor, global::Solveren.Rpc.Ai.Midassegmentation.Common.MidassegmentationCommonReflection.Descriptor, global::Solveren.Rpc.Restoplan.RestoplanReflection.Descriptor, },
+          new pbr::GeneratedClrTypeInfo(new[] {typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.FeatureStatus), typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationExportBehavior), typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationJobStatus), typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.PreparationType), typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.MissingToothType), typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationStep), typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownErrorType), typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.SceneExportStatus), }, null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.MultiCrownGenerationRequest), global::Solveren.Rpc.Ai.Crowngeneration.V2.MultiCrownGenerationRequest.Parser, new[]{ "UpperJawMeshKey", "LowerJawMeshKey", "ToothConfigs", "Metadata", "CacheControl", "MockMode", "SegmentationMode", "AdditionalMidasSegmentationInput", "ContinueOnCrownError", "Iid", "FeatureFlags", "CaseLabels", "ExportBehavior" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.FeatureFlag), global::Solveren.Rpc.Ai.Crowngeneration.V2.FeatureFlag.Parser, new[]{ "FeatureName", "FeatureStatus" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CreateJobRequest), global::Solveren.Rpc.Ai.Crowngeneration.V2.CreateJobRequest.Parser, new[]{ "Request" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.GetJobRequest), global::Solveren.Rpc.Ai.Crowngeneration.V2.GetJobRequest.Parser, new[]{ "JobId", "Timeout" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CreateJobResponse), global::Solveren.Rpc.Ai.Crowngeneration.V2.CreateJobResponse.Parser, new[]{ "Job", "EstimatedDuration" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.JobResponse), global::Solveren.Rpc.Ai.Crowngeneration.V2.JobResponse.Parser, new[]{ "Job" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CancelJobRequest), global::Solveren.Rpc.Ai.Crowngeneration.V2.CancelJobRequest.Parser, new[]{ "JobIds" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CancelJobResponse), global::Solveren.Rpc.Ai.Crowngeneration.V2.CancelJobResponse.Parser, new[]{ "JobStatuses" }, null, null, null, new pbr::GeneratedClrTypeInfo[] { null, }),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationJob), global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationJob.Parser, new[]{ "Id", "Status", "Results", "Request", "Info", "ClientAppName", "ClientAppVersion" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.FindCrownsRequest), global::Solveren.Rpc.Ai.Crowngeneration.V2.FindCrownsRequest.Parser, new[]{ "CaseLabels", "UpperJaw", "LowerJaw", "ToothConfigs" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CaseLabels), global::Solveren.Rpc.Ai.Crowngeneration.V2.CaseLabels.Parser, new[]{ "ScanDataHashInMemory", "ScanDataHashOriginalFiles", "ProjectGuid", "OrderId", "PatientGuid", "ProjectName" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.FindCrownsResponse), global::Solveren.Rpc.Ai.Crowngeneration.V2.FindCrownsResponse.Parser, new[]{ "Cases", "Jobs" }, null, null, null, new pbr::GeneratedClrTypeInfo[] { new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.FindCrownsResponse.Types.CaseInfo), global::Solveren.Rpc.Ai.Crowngeneration.V2.FindCrownsResponse.Types.CaseInfo.Parser, new[]{ "CaseId", "Results", "ClientAppName", "ClientAppVersion" }, null, null, null, null)}),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.ToothConfig), global::Solveren.Rpc.Ai.Crowngeneration.V2.ToothConfig.Parser, new[]{ "MissingToothNo", "Config", "PreparationMeshKey", "PreparationDetail", "CrownBottomMeshKey", "MinimumThicknessMeshKey", "ReconstructionType", "ImplantType", "MarginLine", "MissingType", "PreExistingCrown", "HasMesialConnector", "ImplantDetail", "ResidualDentitionType", "VirtualToothExtractionType" }, new[]{ "Preparation", "CrownBottomMeshKey", "MinimumThicknessMeshKey", "ReconstructionType", "ImplantType", "MarginLine" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.PreparationDetail), global::Solveren.Rpc.Ai.Crowngeneration.V2.PreparationDetail.Parser, new[]{ "PreparationMeshKey", "PreparationType" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.ImplantDetailData), global::Solveren.Rpc.Ai.Crowngeneration.V2.ImplantDetailData.Parser, new[]{ "ScrewLocation", "InsertionDirection", "AngleLimitRadians" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.MultiCrownGenerationConfig), global::Solveren.Rpc.Ai.Crowngeneration.V2.MultiCrownGenerationConfig.Parser, new[]{ "Style", "OffsetAmount", "RequestedSurfaceDetails", "MaxDepth", "LeftDepth", "RightDepth", "DoAdaptMaxDepth", "DoArealInterproximalContacts", "PrepMatStrengthChew", "PrepMatStrengthSides", "DistanceToAntagonist", "DistanceToNeighbor", "Version", "DoHighResStyle", "EnforceInterproximalContacts" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.MultiCrownGenerationResponse), global::Solveren.Rpc.Ai.Crowngeneration.V2.MultiCrownGenerationResponse.Parser, new[]{ "OperationProgress", "Result" }, new[]{ "Content" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.MultiCrownGenerationResult), global::Solveren.Rpc.Ai.Crowngeneration.V2.MultiCrownGenerationResult.Parser, new[]{ "GenerationStep", "MissingToothNo", "OutputMeshKey", "OutputInfoJson", "ErrorInformation", "MarginLineSpline", "RequestId", "Config", "Timestamp" }, new[]{ "MarginLineSpline" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownProposalErrorInformation), global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownProposalErrorInformation.Parser, new[]{ "ErrorType", "ErrorMessage" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.ReportCrownGenerationFeedbackRequestV2), global::Solveren.Rpc.Ai.Crowngeneration.V2.ReportCrownGenerationFeedbackRequestV2.Parser, new[]{ "CrownGenerationRequestId", "UpperJawMeshKey", "LowerJawMeshKey", "FeedbackPerTooth", "OriginalUseCaseId", "OriginalRequestReason", "AdditionalFeedback" }, new[]{ "UpperJawMeshKey", "LowerJawMeshKey", "OriginalUseCaseId", "OriginalRequestReason", "AdditionalFeedback" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationFeedbackPerTooth), global::Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationFeedbackPerTooth.Parser, new[]{ "MissingToothNo", "AppliedConfig", "HandFinishedCrownMeshKey", "OcclusalAxis", "MesialAxis", "BuccalAxis", "PreparationMeshKey", "CrownBottomMeshKey", "MinimumThicknessMeshKey", "AntagonistMatrix" }, new[]{ "AppliedConfig", "HandFinishedCrownMeshKey", "OcclusalAxis", "MesialAxis", "BuccalAxis", "PreparationMeshKey", "CrownBottomMeshKey", "MinimumThicknessMeshKey", "AntagonistMatrix" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.GetSceneExportStatusRequest), global::Solveren.Rpc.Ai.Crowngeneration.V2.GetSceneExportStatusRequest.Parser, new[]{ "RequestId", "Timeout" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Solveren.Rpc.Ai.Crowngeneration.V2.GetSceneExportStatusResponse), global::Solveren.Rpc.Ai.Crowngeneration.V2.GetSceneExportStatusResponse.Parser, new[]{ "Status", "PortalLink" }, null, null, null, null)
+          }));
+    }
+    #endregion
+
+  }
+}
+
+#endregion Designer generated code
