@@ -9,7 +9,7 @@ using DentalConfig.Utils;
 using DentalData;
 using DentalGUIHelper;
 using Exocad.WebPortalClient;
-using exocad.Maintenance;
+using welnodor.Maintenance;
 
 namespace DentalServices.Application
 {

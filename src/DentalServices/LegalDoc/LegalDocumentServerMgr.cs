@@ -1,4 +1,4 @@
-using exocad.Maintenance;
+using welnodor.Maintenance;
 using Microsoft.IdentityModel.Tokens;
 using System;
 using System.Collections.Generic;
@@ -164,12 +164,12 @@ namespace DentalServices.LegalDoc
             catch (LegalDocumentResponseException exc)
             {
                 LegalDocUtils.LegalDocsAddError(nameof(RequestDocumentsFromServer) + "_LegalDocumentResponseException", exc, url);
-                return new LegalDocumentResponse(exc.LegalDocumentStatus, request.RequestedDocuments, request, url, inner_exc: exc);
+                return new LegalDocumentResponse(exc.LegalDocumentStatus, request.RequestedDocuments, request, url, exceptionInCaseOfError: exc);
             }
             catch (Exception exc)
             {
                 LegalDocUtils.LegalDocsAddError(nameof(RequestDocumentsFromServer) + "Exception", exc, url);
-                return new LegalDocumentResponse(DocumentsResponseStatus.ServerUnreachable, request.RequestedDocuments, request, url, inner_exc: exc);
+                return new LegalDocumentResponse(DocumentsResponseStatus.ServerUnreachable, request.RequestedDocuments, request, url, exceptionInCaseOfError: exc);
             }
 
             // Runs outside the try above. ValidateJws catches its own exceptions and returns null,
@@ -211,7 +211,7 @@ namespace DentalServices.LegalDoc
                 catch (Exception exc)
                 {
                     LegalDocUtils.LegalDocsAddError(nameof(RequestDocumentsFromServer) + "ValidateJwsException", exc, url);
-                    response = new LegalDocumentResponse(DocumentsResponseStatus.InvalidData, request.RequestedDocuments, request, url, inner_exc: exc);
+                    response = new LegalDocumentResponse(DocumentsResponseStatus.InvalidData, request.RequestedDocuments, request, url, exceptionInCaseOfError: exc);
                 }
             }
             else

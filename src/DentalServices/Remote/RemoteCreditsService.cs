@@ -3,7 +3,7 @@ using DentalConfig.Utils;
 using DentalConfig.Utils.Benchmarks;
 using DentalConfig.Utils.Threading.Tasks;
 using DentalData.Config;
-using exocad.Maintenance;
+using welnodor.Maintenance;
 using Exocad.WebPortalClient;
 using Exocad.WebPortalClient.Models;
 using Grpc.Core;

@@ -3,7 +3,7 @@ using DentalConfig;
 using Solveren.Rpc;
 using Solveren.Rpc.Exoortho.V1;
 using Solveren.Rpc.Restoplan;
-using exocad.Maintenance;
+using welnodor.Maintenance;
 using Google.Protobuf;
 using Grpc.Core;
 using System;

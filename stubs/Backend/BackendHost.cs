@@ -1,0 +1,28 @@
+using Microsoft.AspNetCore.Server.Kestrel.Core;
+
+namespace Backend;
+
+public static class BackendHost
+{
+    /// <summary>
+    /// Builds the backend: gRPC and /available-operations on <paramref name="grpcUrl"/> (cleartext HTTP/2 only),
+    /// the legal documents on <paramref name="httpUrl"/> (HTTP/1.1).
+    /// </summary>
+    public static WebApplication Build(string grpcUrl, string httpUrl)
+    {
+        var builder = WebApplication.CreateBuilder();
+        builder.Logging.SetMinimumLevel(LogLevel.Warning);
+        builder.WebHost.ConfigureKestrel(kestrel =>
+        {
+            var grpc = new Uri(grpcUrl);
+            kestrel.ListenLocalhost(grpc.Port, o => o.Protocols = HttpProtocols.Http2);
+            var http = new Uri(httpUrl);
+            kestrel.ListenLocalhost(http.Port, o => o.Protocols = HttpProtocols.Http1);
+        });
+        builder.Services.AddGrpc(o => o.MaxReceiveMessageSize = null);
+
+        var app = builder.Build();
+        LegalDocuments.Map(app);
+        return app;
+    }
+}
