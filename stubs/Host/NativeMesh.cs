@@ -1,0 +1,131 @@
+// Stand-in for the CAD program's own access to the native mesh library DentalBaseNative64 (stubs/native). The
+// library's binding (src/DentalServices/Remote/DentalBaseNative.cs) is internal to it, so the host declares the few
+// functions it calls itself. Vertices and triangles are read and written through the library's lossless compressed
+// form ("DBNM", version 1, then a zlib stream of uint32 vertex count, uint32 triangle count, uint32 metadata length,
+// float32 x,y,z per vertex, int32 a,b,c per triangle, metadata bytes; little-endian).
+using System.Buffers.Binary;
+using System.IO.Compression;
+using System.Runtime.InteropServices;
+
+namespace DentalBaseDotNet;
+
+/// <summary>The content of a native mesh: flat x,y,z vertices, flat 0-based triangle indices, the metadata blob.</summary>
+internal sealed record NativeMeshContent(float[] Vertices, int[] Triangles, byte[] Metadata)
+{
+    public int VertexCount => Vertices.Length / 3;
+
+    public Vec3 Vertex(int index) => new(Vertices[3 * index], Vertices[3 * index + 1], Vertices[3 * index + 2]);
+}
+
+internal static class NativeMesh
+{
+    private const string DllName = "DentalBaseNative64.dll";
+
+    [DllImport(DllName)]
+    private static extern RetVal Mesh_get_vertex_count(IntPtr mesh, out int vertexCount);
+
+    [DllImport(DllName)]
+    private static extern RetVal Mesh_get_triangle_count(IntPtr mesh, out int triangleCount);
+
+    [DllImport(DllName)]
+    private static extern RetVal free_mesh(IntPtr mesh);
+
+    [DllImport(DllName)]
+    private static extern RetVal MeshFileIO_load_mesh_from_file(out IntPtr mesh, MeshFileFormat format,
+        [MarshalAs(UnmanagedType.LPUTF8Str)] string fileName, int readToothIds);
+
+    [DllImport(DllName)]
+    private static extern RetVal MeshCompression_compress_mesh_lossless(IntPtr mesh, UnmanagedMemory outMemory);
+
+    [DllImport(DllName)]
+    private static extern RetVal MeshCompression_decompress_mesh(out IntPtr mesh, byte[] compressedData, int compressedDataLength);
+
+    [DllImport(DllName)]
+    private static extern RetVal Mesh_copy_data(IntPtr targetMesh, IntPtr sourceMesh);
+
+    private static ReadOnlySpan<byte> Header => "DBNM\u0001"u8;
+
+    /// <summary>Null for a null handle or a failed call.</summary>
+    public static int? VertexCount(IntPtr mesh) =>
+        mesh != IntPtr.Zero && Mesh_get_vertex_count(mesh, out int n) == RetVal.RET_SUCCESS ? n : null;
+
+    public static int? TriangleCount(IntPtr mesh) =>
+        mesh != IntPtr.Zero && Mesh_get_triangle_count(mesh, out int n) == RetVal.RET_SUCCESS ? n : null;
+
+    public static void Free(IntPtr mesh)
+    {
+        if (mesh != IntPtr.Zero)
+            free_mesh(mesh);
+    }
+
+    /// <summary>Loads an OBJ file into a new native mesh, which the caller owns.</summary>
+    public static IntPtr LoadObj(string fileName)
+    {
+        if (string.IsNullOrEmpty(fileName))
+            throw new ArgumentException("No file name", nameof(fileName));
+        RetVal result = MeshFileIO_load_mesh_from_file(out IntPtr mesh, MeshFileFormat.MeshFileFormat_OBJ, fileName, 0);
+        if (result != RetVal.RET_SUCCESS || mesh == IntPtr.Zero)
+            throw new IOException($"Cannot load the mesh file \"{fileName}\" ({result})");
+        return mesh;
+    }
+
+    public static NativeMeshContent Read(IntPtr mesh)
+    {
+        if (mesh == IntPtr.Zero)
+            throw new ArgumentException("Null mesh", nameof(mesh));
+        using var memory = new UnmanagedMemory();
+        RetVal result = MeshCompression_compress_mesh_lossless(mesh, memory);
+        if (result != RetVal.RET_SUCCESS)
+            throw new InvalidOperationException($"Cannot read the mesh ({result})");
+        byte[] data = memory.Copy(span => span.ToArray());
+        if (data.Length < 5 || !data.AsSpan(0, 5).SequenceEqual(Header))
+            throw new InvalidDataException("Not a DBNM mesh");
+        using var raw = new MemoryStream();
+        using (var z = new ZLibStream(new MemoryStream(data, 5, data.Length - 5), CompressionMode.Decompress))
+            z.CopyTo(raw);
+        ReadOnlySpan<byte> p = raw.GetBuffer().AsSpan(0, (int)raw.Length);
+        int nv = (int)BinaryPrimitives.ReadUInt32LittleEndian(p), nt = (int)BinaryPrimitives.ReadUInt32LittleEndian(p[4..]);
+        int nm = (int)BinaryPrimitives.ReadUInt32LittleEndian(p[8..]);
+        p = p[12..];
+        var vertices = new float[3 * nv];
+        for (int i = 0; i < vertices.Length; i++, p = p[4..])
+            vertices[i] = BinaryPrimitives.ReadSingleLittleEndian(p);
+        var triangles = new int[3 * nt];
+        for (int i = 0; i < triangles.Length; i++, p = p[4..])
+            triangles[i] = BinaryPrimitives.ReadInt32LittleEndian(p);
+        return new NativeMeshContent(vertices, triangles, p[..nm].ToArray());
+    }
+
+    /// <summary>Replaces the mesh's vertices, triangles and metadata in place; the handle stays the same.</summary>
+    public static void Write(IntPtr mesh, NativeMeshContent content)
+    {
+        var raw = new byte[12 + 4 * content.Vertices.Length + 4 * content.Triangles.Length + content.Metadata.Length];
+        Span<byte> p = raw;
+        BinaryPrimitives.WriteUInt32LittleEndian(p, (uint)(content.Vertices.Length / 3));
+        BinaryPrimitives.WriteUInt32LittleEndian(p[4..], (uint)(content.Triangles.Length / 3));
+        BinaryPrimitives.WriteUInt32LittleEndian(p[8..], (uint)content.Metadata.Length);
+        p = p[12..];
+        foreach (float v in content.Vertices) { BinaryPrimitives.WriteSingleLittleEndian(p, v); p = p[4..]; }
+        foreach (int t in content.Triangles) { BinaryPrimitives.WriteInt32LittleEndian(p, t); p = p[4..]; }
+        content.Metadata.CopyTo(p);
+        using var output = new MemoryStream();
+        output.Write(Header);
+        using (var z = new ZLibStream(output, CompressionLevel.Fastest, leaveOpen: true))
+            z.Write(raw);
+        byte[] data = output.ToArray();
+
+        RetVal result = MeshCompression_decompress_mesh(out IntPtr temporary, data, data.Length);
+        try
+        {
+            if (result != RetVal.RET_SUCCESS)
+                throw new InvalidOperationException($"Cannot build the mesh ({result})");
+            result = Mesh_copy_data(mesh, temporary);
+            if (result != RetVal.RET_SUCCESS)
+                throw new InvalidOperationException($"Cannot write the mesh ({result})");
+        }
+        finally
+        {
+            Free(temporary);
+        }
+    }
+}
