@@ -120,7 +120,7 @@ namespace DentalServices.Application
             var result = new RxFormData.Types.LabInfo
             {
                 Address = rxForm.SolverenArtRx.Lab.Address,
-                ExocadUser = rxForm.SolverenArtRx.Lab.ExocadUser,
+                WelnodorUser = rxForm.SolverenArtRx.Lab.ExocadUser,
                 FirstName = rxForm.SolverenArtRx.Lab.FirstName,
                 LastName = rxForm.SolverenArtRx.Lab.LastName,
                 Phone = rxForm.SolverenArtRx.Lab.Phone,

@@ -1,6 +1,6 @@
 using Solveren.Rpc.Restoplan;
 using Solveren.Rpc.Smilevid.V1;
-using SmileVidService = Solveren.Rpc.Smilevid.V1.SmileVid;
+using SmileVidService = Solveren.Rpc.Smilevid.V1.SmileVidService;
 
 namespace DentalServices.Application
 {

@@ -323,10 +323,10 @@ public enum FiposFlow {
 }
 
 public enum IntervalRestrictionType {
-  [pbr::OriginalName("INTERVAL_RESTRICTION_UNSPECIFIED")] Unspecified = 0,
-  [pbr::OriginalName("INTERVAL_RESTRICTION_CLOSE")] Close = 1,
-  [pbr::OriginalName("INTERVAL_RESTRICTION_MAINTAIN")] Maintain = 2,
-  [pbr::OriginalName("INTERVAL_RESTRICTION_LEAVE_SPECIFIC")] LeaveSpecific = 3,
+  [pbr::OriginalName("INTERVAL_RESTRICTION_UNSPECIFIED")] IntervalRestrictionUnspecified = 0,
+  [pbr::OriginalName("INTERVAL_RESTRICTION_CLOSE")] IntervalRestrictionClose = 1,
+  [pbr::OriginalName("INTERVAL_RESTRICTION_MAINTAIN")] IntervalRestrictionMaintain = 2,
+  [pbr::OriginalName("INTERVAL_RESTRICTION_LEAVE_SPECIFIC")] IntervalRestrictionLeaveSpecific = 3,
 }
 
 #endregion
@@ -452,7 +452,7 @@ public sealed partial class PullAssetResponse : pb::IMessage<PullAssetResponse>
   /// <summary>
   /// [Preview] Data in bytes of the asset.
   /// </summary>
-  public byte[] BlobPart { get; set; } = [];
+  public pb::ByteString BlobPart { get; set; } = pb::ByteString.Empty;
 
 }
 
@@ -2590,7 +2590,7 @@ public sealed partial class IntervalRestriction : pb::IMessage<IntervalRestricti
     if (other == null) {
       return;
     }
-    if (other.Type != global::Solveren.Rpc.Exoortho.V1.IntervalRestrictionType.Unspecified) {
+    if (other.Type != global::Solveren.Rpc.Exoortho.V1.IntervalRestrictionType.IntervalRestrictionUnspecified) {
       Type = other.Type;
     }
     if (other.firstToothId_ != null) {
@@ -2619,7 +2619,7 @@ public sealed partial class IntervalRestriction : pb::IMessage<IntervalRestricti
   /// <summary>
   /// The type of interval restriction.
   /// </summary>
-  public global::Solveren.Rpc.Exoortho.V1.IntervalRestrictionType Type { get; set; } = global::Solveren.Rpc.Exoortho.V1.IntervalRestrictionType.Unspecified;
+  public global::Solveren.Rpc.Exoortho.V1.IntervalRestrictionType Type { get; set; } = global::Solveren.Rpc.Exoortho.V1.IntervalRestrictionType.IntervalRestrictionUnspecified;
 
   /// <summary>
   /// Field number for the "first_tooth_id" field.

@@ -75,10 +75,10 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
   }
 
   public const int MeshToDeformKeyFieldNumber = 1;
-  private global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey meshToDeformKey_;
+  private global::Solveren.Rpc.MeshKey meshToDeformKey_;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey MeshToDeformKey {
+  public global::Solveren.Rpc.MeshKey MeshToDeformKey {
     get { return meshToDeformKey_; }
     // Stores the reference as given, with no null check and no copy. Null clears the field, and
     // later changes made through the caller's reference show up in this request.
@@ -88,10 +88,10 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
   }
 
   public const int AxisOFieldNumber = 2;
-  private global::Solveren.Rpc.Dentalbase.Crowndesign.V1.Vec3 axisO_;
+  private global::Solveren.Rpc.Vec3 axisO_;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public global::Solveren.Rpc.Dentalbase.Crowndesign.V1.Vec3 AxisO {
+  public global::Solveren.Rpc.Vec3 AxisO {
     get { return axisO_; }
     set {
       axisO_ = value;
@@ -110,10 +110,10 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
   }
 
   public const int MinimumThicknessMarkerMeshKeyFieldNumber = 4;
-  private global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey minimumThicknessMarkerMeshKey_;
+  private global::Solveren.Rpc.MeshKey minimumThicknessMarkerMeshKey_;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey MinimumThicknessMarkerMeshKey {
+  public global::Solveren.Rpc.MeshKey MinimumThicknessMarkerMeshKey {
     get { return minimumThicknessMarkerMeshKey_; }
     set {
       minimumThicknessMarkerMeshKey_ = value;
@@ -198,10 +198,10 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
   }
 
   public const int AdditionalColliderToAvoidIntersectionWithKeyFieldNumber = 12;
-  private global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey additionalColliderToAvoidIntersectionWithKey_;
+  private global::Solveren.Rpc.MeshKey additionalColliderToAvoidIntersectionWithKey_;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey AdditionalColliderToAvoidIntersectionWithKey {
+  public global::Solveren.Rpc.MeshKey AdditionalColliderToAvoidIntersectionWithKey {
     get { return additionalColliderToAvoidIntersectionWithKey_; }
     set {
       additionalColliderToAvoidIntersectionWithKey_ = value;
@@ -231,10 +231,10 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
   }
 
   public const int MinimumThicknessMarkerMeshOfMesialNeighborKeyFieldNumber = 15;
-  private global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey minimumThicknessMarkerMeshOfMesialNeighborKey_;
+  private global::Solveren.Rpc.MeshKey minimumThicknessMarkerMeshOfMesialNeighborKey_;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey MinimumThicknessMarkerMeshOfMesialNeighborKey {
+  public global::Solveren.Rpc.MeshKey MinimumThicknessMarkerMeshOfMesialNeighborKey {
     get { return minimumThicknessMarkerMeshOfMesialNeighborKey_; }
     set {
       minimumThicknessMarkerMeshOfMesialNeighborKey_ = value;
@@ -242,10 +242,10 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
   }
 
   public const int MinimumThicknessMarkerMeshOfDistalNeighborKeyFieldNumber = 16;
-  private global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey minimumThicknessMarkerMeshOfDistalNeighborKey_;
+  private global::Solveren.Rpc.MeshKey minimumThicknessMarkerMeshOfDistalNeighborKey_;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey MinimumThicknessMarkerMeshOfDistalNeighborKey {
+  public global::Solveren.Rpc.MeshKey MinimumThicknessMarkerMeshOfDistalNeighborKey {
     get { return minimumThicknessMarkerMeshOfDistalNeighborKey_; }
     set {
       minimumThicknessMarkerMeshOfDistalNeighborKey_ = value;
@@ -496,13 +496,13 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
     }
     if (other.meshToDeformKey_ != null) {
       if (meshToDeformKey_ == null) {
-        MeshToDeformKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+        MeshToDeformKey = new global::Solveren.Rpc.MeshKey();
       }
       MeshToDeformKey.MergeFrom(other.MeshToDeformKey);
     }
     if (other.axisO_ != null) {
       if (axisO_ == null) {
-        AxisO = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.Vec3();
+        AxisO = new global::Solveren.Rpc.Vec3();
       }
       AxisO.MergeFrom(other.AxisO);
     }
@@ -511,7 +511,7 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
     }
     if (other.minimumThicknessMarkerMeshKey_ != null) {
       if (minimumThicknessMarkerMeshKey_ == null) {
-        MinimumThicknessMarkerMeshKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+        MinimumThicknessMarkerMeshKey = new global::Solveren.Rpc.MeshKey();
       }
       MinimumThicknessMarkerMeshKey.MergeFrom(other.MinimumThicknessMarkerMeshKey);
     }
@@ -541,7 +541,7 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
     }
     if (other.additionalColliderToAvoidIntersectionWithKey_ != null) {
       if (additionalColliderToAvoidIntersectionWithKey_ == null) {
-        AdditionalColliderToAvoidIntersectionWithKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+        AdditionalColliderToAvoidIntersectionWithKey = new global::Solveren.Rpc.MeshKey();
       }
       AdditionalColliderToAvoidIntersectionWithKey.MergeFrom(other.AdditionalColliderToAvoidIntersectionWithKey);
     }
@@ -553,13 +553,13 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
     }
     if (other.minimumThicknessMarkerMeshOfMesialNeighborKey_ != null) {
       if (minimumThicknessMarkerMeshOfMesialNeighborKey_ == null) {
-        MinimumThicknessMarkerMeshOfMesialNeighborKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+        MinimumThicknessMarkerMeshOfMesialNeighborKey = new global::Solveren.Rpc.MeshKey();
       }
       MinimumThicknessMarkerMeshOfMesialNeighborKey.MergeFrom(other.MinimumThicknessMarkerMeshOfMesialNeighborKey);
     }
     if (other.minimumThicknessMarkerMeshOfDistalNeighborKey_ != null) {
       if (minimumThicknessMarkerMeshOfDistalNeighborKey_ == null) {
-        MinimumThicknessMarkerMeshOfDistalNeighborKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+        MinimumThicknessMarkerMeshOfDistalNeighborKey = new global::Solveren.Rpc.MeshKey();
       }
       MinimumThicknessMarkerMeshOfDistalNeighborKey.MergeFrom(other.MinimumThicknessMarkerMeshOfDistalNeighborKey);
     }
@@ -594,14 +594,14 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
           // into the instance already created. Scalar fields below simply take the last value
           // read.
           if (meshToDeformKey_ == null) {
-            MeshToDeformKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+            MeshToDeformKey = new global::Solveren.Rpc.MeshKey();
           }
           input.ReadMessage(MeshToDeformKey);
           break;
         }
         case 18: {
           if (axisO_ == null) {
-            AxisO = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.Vec3();
+            AxisO = new global::Solveren.Rpc.Vec3();
           }
           input.ReadMessage(AxisO);
           break;
@@ -612,7 +612,7 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
         }
         case 34: {
           if (minimumThicknessMarkerMeshKey_ == null) {
-            MinimumThicknessMarkerMeshKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+            MinimumThicknessMarkerMeshKey = new global::Solveren.Rpc.MeshKey();
           }
           input.ReadMessage(MinimumThicknessMarkerMeshKey);
           break;
@@ -650,7 +650,7 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
         }
         case 98: {
           if (additionalColliderToAvoidIntersectionWithKey_ == null) {
-            AdditionalColliderToAvoidIntersectionWithKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+            AdditionalColliderToAvoidIntersectionWithKey = new global::Solveren.Rpc.MeshKey();
           }
           input.ReadMessage(AdditionalColliderToAvoidIntersectionWithKey);
           break;
@@ -665,7 +665,7 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
         }
         case 122: {
           if (minimumThicknessMarkerMeshOfMesialNeighborKey_ == null) {
-            MinimumThicknessMarkerMeshOfMesialNeighborKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+            MinimumThicknessMarkerMeshOfMesialNeighborKey = new global::Solveren.Rpc.MeshKey();
           }
           input.ReadMessage(MinimumThicknessMarkerMeshOfMesialNeighborKey);
           break;
@@ -675,7 +675,7 @@ public sealed class AssureMinimumThicknessRequest : pb::IMessage<AssureMinimumTh
         // the case label is 130 even though two bytes were read.
         case 130: {
           if (minimumThicknessMarkerMeshOfDistalNeighborKey_ == null) {
-            MinimumThicknessMarkerMeshOfDistalNeighborKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+            MinimumThicknessMarkerMeshOfDistalNeighborKey = new global::Solveren.Rpc.MeshKey();
           }
           input.ReadMessage(MinimumThicknessMarkerMeshOfDistalNeighborKey);
           break;

@@ -66,9 +66,9 @@ namespace Solveren.Rpc.Dentalbase.Crowndesign.V1 {
     }
 
     public const int ModelMeshKeyFieldNumber = 1;
-    private global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey modelMeshKey_;
+    private global::Solveren.Rpc.MeshKey modelMeshKey_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute, global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey ModelMeshKey {
+    public global::Solveren.Rpc.MeshKey ModelMeshKey {
       get { return modelMeshKey_; }
       // There is no null check here. Assigning null clears the field, and it is then neither
       // written nor counted in the size.
@@ -78,9 +78,9 @@ namespace Solveren.Rpc.Dentalbase.Crowndesign.V1 {
     }
 
     public const int AdaptationMeshKeyFieldNumber = 2;
-    private global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey adaptationMeshKey_;
+    private global::Solveren.Rpc.MeshKey adaptationMeshKey_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute, global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey AdaptationMeshKey {
+    public global::Solveren.Rpc.MeshKey AdaptationMeshKey {
       get { return adaptationMeshKey_; }
       set {
         adaptationMeshKey_ = value;
@@ -138,9 +138,9 @@ namespace Solveren.Rpc.Dentalbase.Crowndesign.V1 {
     }
 
     public const int MinimumThicknessMeshKeyFieldNumber = 8;
-    private global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey minimumThicknessMeshKey_;
+    private global::Solveren.Rpc.MeshKey minimumThicknessMeshKey_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute, global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey MinimumThicknessMeshKey {
+    public global::Solveren.Rpc.MeshKey MinimumThicknessMeshKey {
       get { return minimumThicknessMeshKey_; }
       set {
         minimumThicknessMeshKey_ = value;
@@ -400,13 +400,13 @@ namespace Solveren.Rpc.Dentalbase.Crowndesign.V1 {
       // An empty instance is created first if this side has none.
       if (other.modelMeshKey_ != null) {
         if (modelMeshKey_ == null) {
-          ModelMeshKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+          ModelMeshKey = new global::Solveren.Rpc.MeshKey();
         }
         ModelMeshKey.MergeFrom(other.ModelMeshKey);
       }
       if (other.adaptationMeshKey_ != null) {
         if (adaptationMeshKey_ == null) {
-          AdaptationMeshKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+          AdaptationMeshKey = new global::Solveren.Rpc.MeshKey();
         }
         AdaptationMeshKey.MergeFrom(other.AdaptationMeshKey);
       }
@@ -432,7 +432,7 @@ namespace Solveren.Rpc.Dentalbase.Crowndesign.V1 {
       }
       if (other.minimumThicknessMeshKey_ != null) {
         if (minimumThicknessMeshKey_ == null) {
-          MinimumThicknessMeshKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+          MinimumThicknessMeshKey = new global::Solveren.Rpc.MeshKey();
         }
         MinimumThicknessMeshKey.MergeFrom(other.MinimumThicknessMeshKey);
       }
@@ -478,14 +478,14 @@ namespace Solveren.Rpc.Dentalbase.Crowndesign.V1 {
             // When a message field appears more than once in the input, later occurrences merge
             // into the instance already read. Scalar fields simply take the last value seen.
             if (modelMeshKey_ == null) {
-              ModelMeshKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+              ModelMeshKey = new global::Solveren.Rpc.MeshKey();
             }
             input.ReadMessage(ModelMeshKey);
             break;
           }
           case 18: {
             if (adaptationMeshKey_ == null) {
-              AdaptationMeshKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+              AdaptationMeshKey = new global::Solveren.Rpc.MeshKey();
             }
             input.ReadMessage(AdaptationMeshKey);
             break;
@@ -515,7 +515,7 @@ namespace Solveren.Rpc.Dentalbase.Crowndesign.V1 {
           }
           case 66: {
             if (minimumThicknessMeshKey_ == null) {
-              MinimumThicknessMeshKey = new global::Solveren.Rpc.Dentalbase.Crowndesign.V1.MeshKey();
+              MinimumThicknessMeshKey = new global::Solveren.Rpc.MeshKey();
             }
             input.ReadMessage(MinimumThicknessMeshKey);
             break;

@@ -71,10 +71,10 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
 
   /// <summary>Field number for the "input_mesh_key" field.</summary>
   public const int InputMeshKeyFieldNumber = 1;
-  private global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.MeshKey inputMeshKey_;
+  private global::Solveren.Rpc.MeshKey inputMeshKey_;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.MeshKey InputMeshKey {
+  public global::Solveren.Rpc.MeshKey InputMeshKey {
     get { return inputMeshKey_; }
     set {
       inputMeshKey_ = value;
@@ -99,21 +99,21 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
   /// The codec's tag 26 (3 &lt;&lt; 3 | 2) must match case 26 in InternalMergeFrom. Each tooth is
   /// written as its own length-prefixed entry carrying this tag.
   /// </summary>
-  private static readonly pb::FieldCodec<global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.ToothNumber> _repeated_toothIds_codec
-      = pb::FieldCodec.ForMessage(26, global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.ToothNumber.Parser);
+  private static readonly pb::FieldCodec<global::Solveren.Rpc.ToothNumber> _repeated_toothIds_codec
+      = pb::FieldCodec.ForMessage(26, global::Solveren.Rpc.ToothNumber.Parser);
   /// <summary>
   /// The list is readonly and never null, and there is no setter, so callers add to it in place.
   /// </summary>
-  private readonly pbc::RepeatedField<global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.ToothNumber> toothIds_ = new pbc::RepeatedField<global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.ToothNumber>();
+  private readonly pbc::RepeatedField<global::Solveren.Rpc.ToothNumber> toothIds_ = new pbc::RepeatedField<global::Solveren.Rpc.ToothNumber>();
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public pbc::RepeatedField<global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.ToothNumber> ToothIds {
+  public pbc::RepeatedField<global::Solveren.Rpc.ToothNumber> ToothIds {
     get { return toothIds_; }
   }
 
   /// <summary>Field number for the "cache_control" field.</summary>
   public const int CacheControlFieldNumber = 4;
-  private global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl cacheControl_ = global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Unspecified;
+  private global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl cacheControl_ = global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Default;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
   public global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl CacheControl {
@@ -158,7 +158,7 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
 
   /// <summary>Field number for the "segmentation_context" field.</summary>
   public const int SegmentationContextFieldNumber = 6;
-  private global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext segmentationContext_ = global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Unspecified;
+  private global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext segmentationContext_ = global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Default;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
   public global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext SegmentationContext {
@@ -205,9 +205,9 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
     if (inputMeshKey_ != null) hash ^= InputMeshKey.GetHashCode();
     if (JawType != global::Solveren.Rpc.Ai.Segmentation.Common.JawType.Unspecified) hash ^= JawType.GetHashCode();
     hash ^= toothIds_.GetHashCode();
-    if (CacheControl != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Unspecified) hash ^= CacheControl.GetHashCode();
+    if (CacheControl != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Default) hash ^= CacheControl.GetHashCode();
     if (HasSkipPenalty) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(SkipPenalty);
-    if (SegmentationContext != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Unspecified) hash ^= SegmentationContext.GetHashCode();
+    if (SegmentationContext != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Default) hash ^= SegmentationContext.GetHashCode();
     if (_unknownFields != null) {
       hash ^= _unknownFields.GetHashCode();
     }
@@ -242,7 +242,7 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
       output.WriteEnum((int) JawType);
     }
     toothIds_.WriteTo(ref output, _repeated_toothIds_codec);
-    if (CacheControl != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Unspecified) {
+    if (CacheControl != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Default) {
       output.WriteRawTag(32);
       output.WriteEnum((int) CacheControl);
     }
@@ -252,7 +252,7 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
       output.WriteRawTag(45);
       output.WriteFloat(SkipPenalty);
     }
-    if (SegmentationContext != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Unspecified) {
+    if (SegmentationContext != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Default) {
       output.WriteRawTag(48);
       output.WriteEnum((int) SegmentationContext);
     }
@@ -274,14 +274,14 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
       size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) JawType);
     }
     size += toothIds_.CalculateSize(_repeated_toothIds_codec);
-    if (CacheControl != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Unspecified) {
+    if (CacheControl != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Default) {
       size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) CacheControl);
     }
     if (HasSkipPenalty) {
       // One tag byte plus a fixed four-byte float, so the size never depends on the value.
       size += 1 + 4;
     }
-    if (SegmentationContext != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Unspecified) {
+    if (SegmentationContext != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Default) {
       size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) SegmentationContext);
     }
     if (_unknownFields != null) {
@@ -301,7 +301,7 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
     // fields set only on the target survive.
     if (other.inputMeshKey_ != null) {
       if (inputMeshKey_ == null) {
-        InputMeshKey = new global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.MeshKey();
+        InputMeshKey = new global::Solveren.Rpc.MeshKey();
       }
       InputMeshKey.MergeFrom(other.InputMeshKey);
     }
@@ -313,13 +313,13 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
     // Repeated fields are appended, not replaced. Merging the same request twice doubles ToothIds,
     // and duplicates are kept.
     toothIds_.Add(other.toothIds_);
-    if (other.CacheControl != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Unspecified) {
+    if (other.CacheControl != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.PerformAutoDetectionCacheControl.Default) {
       CacheControl = other.CacheControl;
     }
     if (other.HasSkipPenalty) {
       SkipPenalty = other.SkipPenalty;
     }
-    if (other.SegmentationContext != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Unspecified) {
+    if (other.SegmentationContext != global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext.Default) {
       SegmentationContext = other.SegmentationContext;
     }
     _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
@@ -347,7 +347,7 @@ public sealed class PerformAutoDetectionRequest : pb::IMessage<PerformAutoDetect
           // If field 1 appears more than once in the input, later occurrences merge into the same
           // MeshKey instead of replacing it.
           if (inputMeshKey_ == null) {
-            InputMeshKey = new global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.MeshKey();
+            InputMeshKey = new global::Solveren.Rpc.MeshKey();
           }
           input.ReadMessage(InputMeshKey);
           break;
@@ -580,10 +580,10 @@ public sealed class ToothLocation : pb::IMessage<ToothLocation>
 
   /// <summary>Field number for the "tooth_id" field.</summary>
   public const int ToothIdFieldNumber = 1;
-  private global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.ToothNumber toothId_;
+  private global::Solveren.Rpc.ToothNumber toothId_;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.ToothNumber ToothId {
+  public global::Solveren.Rpc.ToothNumber ToothId {
     get { return toothId_; }
     set {
       toothId_ = value;
@@ -592,10 +592,10 @@ public sealed class ToothLocation : pb::IMessage<ToothLocation>
 
   /// <summary>Field number for the "location" field.</summary>
   public const int LocationFieldNumber = 2;
-  private global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.Vec3 location_;
+  private global::Solveren.Rpc.Vec3 location_;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.Vec3 Location {
+  public global::Solveren.Rpc.Vec3 Location {
     get { return location_; }
     set {
       location_ = value;
@@ -686,13 +686,13 @@ public sealed class ToothLocation : pb::IMessage<ToothLocation>
     }
     if (other.toothId_ != null) {
       if (toothId_ == null) {
-        ToothId = new global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.ToothNumber();
+        ToothId = new global::Solveren.Rpc.ToothNumber();
       }
       ToothId.MergeFrom(other.ToothId);
     }
     if (other.location_ != null) {
       if (location_ == null) {
-        Location = new global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.Vec3();
+        Location = new global::Solveren.Rpc.Vec3();
       }
       Location.MergeFrom(other.Location);
     }
@@ -717,14 +717,14 @@ public sealed class ToothLocation : pb::IMessage<ToothLocation>
           // A repeated tooth_id in the input merges into the existing ToothNumber instead of
           // replacing it; location below behaves the same way.
           if (toothId_ == null) {
-            ToothId = new global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.ToothNumber();
+            ToothId = new global::Solveren.Rpc.ToothNumber();
           }
           input.ReadMessage(ToothId);
           break;
         }
         case 18: {
           if (location_ == null) {
-            Location = new global::Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.Vec3();
+            Location = new global::Solveren.Rpc.Vec3();
           }
           input.ReadMessage(Location);
           break;
