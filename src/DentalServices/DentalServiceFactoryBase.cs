@@ -9,43 +9,43 @@ namespace DentalServices;
 public class DentalServiceFactoryBase
 {
     /// <summary> Interface to share bite splints and jaw scans between dentist and lab. </summary>
-    public virtual BiteSplintServiceBase.IBiteSplintService CreateBiteSplintService() => throw NotSupported();
+    public virtual IBiteSplintService CreateBiteSplintService() => throw NotSupported();
 
     /// <summary> Interface to do a crown design with our own customized software called AppDentalAiCrownDesign. </summary>
-    public virtual CrownDesignServiceBase.ICrownDesignService CreateCrownDesignService() => throw NotSupported();
+    public virtual ICrownDesignService CreateCrownDesignService() => throw NotSupported();
 
     /// <summary> Interface to do a segmentation on jaw scans using the original MIDAS segmentation. </summary>
-    public virtual MidasSegmentationServiceBase.IMidasSegmentationService CreateMidasSegmentationService() => throw NotSupported();
+    public virtual IMidasSegmentationService CreateMidasSegmentationService() => throw NotSupported();
 
     /// <summary> Interface to customized the ImageFeatureDetection service. The service can find teeth landmarks in photos. </summary>
-    public virtual Task<ImageFeatureDetectionServiceBase.IImageFeatureDetectionService> CreateImageFeatureDetectionService() => throw NotSupported();
+    public virtual Task<IImageFeatureDetectionService> CreateImageFeatureDetectionService() => throw NotSupported();
 
     /// <summary> Interface to do a segmentation on jaw scans using a trained segmentation designed for align teeth. </summary>
-    public virtual AlignMidasSegmentationServiceBase.IAlignMidasSegmentationService CreateAlignMidasSegmentationService() => throw NotSupported();
+    public virtual IAlignMidasSegmentationService CreateAlignMidasSegmentationService() => throw NotSupported();
 
     /// <summary>
     /// Interface to communicate with the CrownGenerationService. It uses machine learning to generate crown objects.
     /// </summary>
-    public virtual CrownGenerationServiceBase.ICrownGenerationService CreateCrownGenerationService() => throw NotSupported();
+    public virtual ICrownGenerationService CreateCrownGenerationService() => throw NotSupported();
 
     /// <summary>
     /// Interface to communicate with the new 3D grpc-based OrthoGenerationService.
     /// </summary>
-    public virtual SolverenOrthoServiceBase.ISolverenOrthoService CreateSolverenOrthoService() => throw NotSupported();
+    public virtual ISolverenOrthoService CreateSolverenOrthoService() => throw NotSupported();
 
     /// <summary> Interface that allows to compute various things on photos, among which markings of blocked out gum teeth. </summary>
-    public virtual SmilePhotoServiceBase.ISmilePhotoService CreateSmilePhotoService() => throw NotSupported();
+    public virtual ISmilePhotoService CreateSmilePhotoService() => throw NotSupported();
 
     /// <summary> Interface to do a segmentation on a jaw scan using the new SolverenCAD segmentation. </summary>
-    public virtual MultiToothSegmentationServiceBase.IMultiToothSegmentationService CreateMultiToothSegmentationService() => throw NotSupported();
+    public virtual IMultiToothSegmentationService CreateMultiToothSegmentationService() => throw NotSupported();
 
     /// <summary> Interface that allws us to check if a file is a valid smile video. </summary>
-    public virtual SmileVidServiceBase.ISmileVidService CreateSmileVidService() => throw NotSupported();
+    public virtual ISmileVidService CreateSmileVidService() => throw NotSupported();
 
     /// <summary>
     /// The model repo service allows us to communicate with the SolverenCAD model repository, for communicating about shared files via grpc.
     /// </summary>
-    public virtual ModelRepoServiceBase.IModelRepoService CreateModelRepoService() => throw NotSupported();
+    public virtual IModelRepoService CreateModelRepoService() => throw NotSupported();
 
 
     /// <summary>

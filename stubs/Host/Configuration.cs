@@ -14,7 +14,7 @@ namespace DentalConfig
         public string LanguageId { get; set; } = "en";
     }
 
-    public static class ConfigBase
+    public static partial class ConfigBase
     {
         public static ApplicationSettingsProviderBase ApplicationSettings { get; set; } = new DentalData.ApplicationSettingsProviderCAD();
     }
@@ -38,6 +38,35 @@ namespace DentalConfig
             ReportedExceptions.Enqueue(exc);
             Trace.WriteLine($"{context}: {exc}", "ErrorReport");
         }
+
+        // Session events of the calls to the dental services. The overloads follow the call shapes of the
+        // CAD program's logger; all of them end in one line of the session log.
+        public static void AddSessionEventForDentalCADRPC(string message, bool newProblem = false, string codeFile = null, string method = null, string useCaseId = null, string requestReason = null, string iid = null, string additional = null, object reason = null)
+            => AddRpcEvent("", message, method, useCaseId ?? iid, requestReason ?? additional ?? reason?.ToString());
+
+        public static void AddSessionEventForDentalCADRPC(string message, bool sendNow, string useCaseId, string requestReason)
+            => AddRpcEvent("", message, null, useCaseId, requestReason);
+
+        public static void AddSessionEventForDentalCADRPC(string message, string className, bool newProblem, string useCaseId = null, string requestReason = null)
+            => AddRpcEvent("", message, className, useCaseId, requestReason);
+
+        public static void AddSessionEventForDentalCADRPC(string message, string className, string method, bool newProblem, string useCaseId = null, string requestReason = null)
+            => AddRpcEvent("", message, className + "." + method, useCaseId, requestReason);
+
+        public static void AddSessionEventForDentalCADRPCMissingResultError(string message = null, string method = null, string useCaseId = null, string requestReason = null, string iid = null, string additional = null, object reason = null)
+            => AddRpcEvent("MissingResultError", message, method, useCaseId ?? iid, requestReason ?? additional ?? reason?.ToString());
+
+        public static void AddSessionEventForDentalCADRPCResult(string message = null, string method = null, string useCaseId = null, string requestReason = null, string iid = null, string additional = null)
+            => AddRpcEvent("Result", message, method, useCaseId ?? iid, requestReason ?? additional);
+
+        public static void AddSessionEventForDentalCADRPCProgress(object progress, string message = null, string method = null, string useCaseId = null, string requestReason = null)
+            => AddRpcEvent("Progress", $"{progress} {message}", method, useCaseId, requestReason);
+
+        public static void AddSessionEventForDentalCADRPCCancellation(string className, string operation, string details = null, string requestReason = null)
+            => AddRpcEvent("Cancellation", details, className + "." + operation, null, requestReason);
+
+        static void AddRpcEvent(string kind, string message, string method, string useCaseId, string requestReason)
+            => AddSessionEvent($"DentalCADRPC{kind}(Message=\"{message}\", Method=\"{method}\", UseCaseId=\"{useCaseId}\", RequestReason=\"{requestReason}\")");
 
         public static string GetMetaData(string key) => MetaData.TryGetValue(key, out var value) ? value : null;
     }

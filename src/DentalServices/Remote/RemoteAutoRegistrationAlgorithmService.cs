@@ -35,7 +35,7 @@ namespace DentalServices.Remote
             {
                 var result_bytes = await DentalService.Invoke(
                 factory => factory.CreateModelRepoService(),
-                service => service.PullParametersBlobForCtToMeshAlignment(requestReason: null),
+                service => service.PullParametersBlobForCtToMeshAlignment(modelVersion: null),
                 OperationIds.ModelRepoPullParametersCtToMeshAlignment.Value,
                 new ServiceRequestReason(requestReason),
                 cancellation);

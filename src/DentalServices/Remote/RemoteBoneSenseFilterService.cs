@@ -36,7 +36,7 @@ namespace DentalServices.Remote
             {
                 var blobParts = await DentalService.Invoke(
                             factory => factory.CreateModelRepoService(),
-                            service => service.PullParametersBlobForCtJawboneSegmentation(requestReason: null),
+                            service => service.PullParametersBlobForCtJawboneSegmentation(modelVersion: null),
                             OperationIds.ModelRepoPullParametersCtJawboneSegmentation.Value,
                             new ServiceRequestReason(requestReason),
                             cancellation);

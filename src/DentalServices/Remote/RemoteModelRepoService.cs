@@ -70,7 +70,7 @@ namespace DentalServices.Remote
             // Sign-in happens only when the caller supplied no auth headers; supplied headers are
             // used as they are.
             var authHeaders = providedAuthHeaders ?? await AuthenticationUtils.AuthenticateOperation(
-                solveren.local.communication.grpc.OperationIds.ModelRepoPullParameters,
+                OperationIds.ModelRepoPullParameters,
                 Owner.RemoteAddress,
                 requestReason,
                 CurrentUseCaseId,
@@ -153,7 +153,7 @@ namespace DentalServices.Remote
 
             var providedAuthHeaders = CurrentAuthHeaders;
             var authHeaders = providedAuthHeaders ?? await AuthenticationUtils.AuthenticateOperation(
-                solveren.local.communication.grpc.OperationIds.ModelRepoPullParametersCtToMeshAlignment,
+                OperationIds.ModelRepoPullParametersCtToMeshAlignment,
                 Owner.RemoteAddress,
                 requestReason,
                 CurrentUseCaseId,
@@ -204,7 +204,7 @@ namespace DentalServices.Remote
 
             var providedAuthHeaders = CurrentAuthHeaders;
             var authHeaders = providedAuthHeaders ?? await AuthenticationUtils.AuthenticateOperation(
-                solveren.local.communication.grpc.OperationIds.ModelRepoPullParametersCtJawboneSegmentation,
+                OperationIds.ModelRepoPullParametersCtJawboneSegmentation,
                 Owner.RemoteAddress,
                 requestReason,
                 CurrentUseCaseId,

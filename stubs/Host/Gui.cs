@@ -1,0 +1,87 @@
+// Stand-in for the CAD program's GUI pieces that this library names: translation, icons, commands and
+// the few WPF types. Nothing is drawn; texts are looked up in an in-memory table that tests or the host may fill.
+using System.Windows.Input;
+using System.Windows.Media.Imaging;
+
+namespace DentalConfig
+{
+    public class Translation
+    {
+        public Dictionary<string, string> Texts { get; } = new();
+
+        /// <summary> True and the text where the key is known; otherwise false and <paramref name="text"/> unchanged. </summary>
+        public bool TryTranslate(string key, ref string text)
+        {
+            if (!Texts.TryGetValue(key, out var translated))
+                return false;
+            text = translated;
+            return true;
+        }
+
+        /// <summary> The translated format filled with the arguments; an unknown key stands for itself. </summary>
+        public string StringFormat(string key, params object[] args)
+            => string.Format(Texts.TryGetValue(key, out var format) ? format : key, args);
+    }
+
+    public class IconProvider
+    {
+        public Dictionary<string, BitmapSource> Icons { get; } = new();
+
+        public BitmapSource this[string keyword] => Icons.TryGetValue(keyword, out var icon) ? icon : null;
+    }
+
+    public static partial class ConfigBase
+    {
+        public static Translation Translation { get; } = new();
+        public static IconProvider Icon { get; } = new();
+    }
+}
+
+namespace DentalGUIHelper
+{
+    public class RelayCommand(Action<object> execute, Predicate<object> canExecute = null) : ICommand
+    {
+        public event EventHandler CanExecuteChanged { add { } remove { } }
+        public bool CanExecute(object parameter) => canExecute?.Invoke(parameter) ?? true;
+        public void Execute(object parameter) => execute(parameter);
+    }
+}
+
+namespace System.Windows
+{
+    public enum MessageBoxImage
+    {
+        None = 0,
+        Error = 16,
+        Question = 32,
+        Warning = 48,
+        Information = 64
+    }
+
+    public enum MessageBoxButton
+    {
+        OK = 0,
+        OKCancel = 1
+    }
+
+    public enum MessageBoxResult
+    {
+        None = 0,
+        OK = 1,
+        Cancel = 2
+    }
+}
+
+namespace System.Windows.Media
+{
+    public abstract class ImageSource
+    {
+    }
+}
+
+namespace System.Windows.Media.Imaging
+{
+    public class BitmapSource : ImageSource
+    {
+    }
+}
