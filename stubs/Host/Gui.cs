@@ -30,6 +30,12 @@ namespace DentalConfig
         public BitmapSource this[string keyword] => Icons.TryGetValue(keyword, out var icon) ? icon : null;
     }
 
+    public static class I18nProvider
+    {
+        /// <summary> The universal (American) number of a tooth: 18 is 1, 11 is 8, 21 is 9, 38 is 17, 48 is 32. </summary>
+        public static int GetToothNumberUniversal(int fdi) => DentalData.Tooth.TOOTH_NUMBER_TO_EXTENDED(fdi);
+    }
+
     public static partial class ConfigBase
     {
         public static Translation Translation { get; } = new();

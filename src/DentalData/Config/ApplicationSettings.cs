@@ -15,4 +15,25 @@ public static class ApplicationSettings
     public static int CloudBackendConnectivityDelaySendTestForSimulationOfHighPingMS { get; set; }
 
     public static int CloudBackendConnectivityDentalServiceHttpClientHandlerLoggingLevel { get; set; }
+
+    /// <summary> Gap width in mm to leave for a tooth, indexed by its FDI number (the mesio-distal width of such a tooth). </summary>
+    public static double[] OrthoGapModeDistancesPerToothNumber { get; set; } = BuildToothWidths();
+
+    public static bool OrthoOverrideGapWithPonticWidth { get; set; }
+
+    public static double OrthoPonticSizeCalculationCorrectionFactor { get; set; } = 1.0;
+
+    public static bool OrthoDoNotSendKeepGapAsIntervalRestriction { get; set; }
+
+    static double[] BuildToothWidths()
+    {
+        double[] upper = [8.5, 6.5, 7.5, 7.0, 6.5, 10.0, 9.0, 8.5], lower = [5.0, 5.5, 7.0, 7.0, 7.0, 11.0, 10.5, 10.0];
+        var widths = new double[49];
+        for (int position = 1; position <= 8; position++)
+        {
+            widths[10 + position] = widths[20 + position] = upper[position - 1];
+            widths[30 + position] = widths[40 + position] = lower[position - 1];
+        }
+        return widths;
+    }
 }

@@ -6,9 +6,10 @@ using DentalConfig;
 using DentalConfig.Utils;
 using DentalData;
 using DentalData.SolverenOrtho.Model;
-using DentalData.ProcessServices;
 using Solveren.Rpc;
 using Solveren.Rpc.Exoortho.V1;
+using Config = DentalData.Config;
+using Vec3 = DentalBaseDotNet.Vec3;
 
 namespace DentalServices.Application
 {
@@ -54,11 +55,11 @@ namespace DentalServices.Application
             }
             
             // Across quadrants, each side contributes the positions below its own position. The
-            // second side is reversed before being appended, so 13 and 23 give the first side's
-            // two numbers followed by 22 and 21.
+            // first side is reversed before the second is appended, so 13 and 23 give 12, 11,
+            // 21 and 22.
             List<int> part1 = GetToothNumbersInQuadrantUntil(gapStart);
             List<int> part2 = GetToothNumbersInQuadrantUntil(gapEnd);
-            part2.Reverse();
+            part1.Reverse();
             return part1.Concat(part2).ToList();
         }
 
