@@ -9,6 +9,9 @@ namespace DentalConfig
     {
         public Dictionary<string, string> Texts { get; } = new();
 
+        /// <summary> The translation of the key, or the key itself where none is known. </summary>
+        public string this[string key] => key != null && Texts.TryGetValue(key, out var text) ? text : key;
+
         /// <summary> True and the text where the key is known; otherwise false and <paramref name="text"/> unchanged. </summary>
         public bool TryTranslate(string key, ref string text)
         {
@@ -34,6 +37,9 @@ namespace DentalConfig
     {
         /// <summary> The universal (American) number of a tooth: 18 is 1, 11 is 8, 21 is 9, 38 is 17, 48 is 32. </summary>
         public static int GetToothNumberUniversal(int fdi) => DentalData.Tooth.TOOTH_NUMBER_TO_EXTENDED(fdi);
+
+        /// <summary> A tooth number as the user reads it; the stand-in shows FDI numbers. </summary>
+        public static string GetToothNumberForDisplay(int fdi) => fdi.ToString();
     }
 
     public static partial class ConfigBase

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text.Json.Serialization;
-using System.Windows.Documents;
 using DentalData;
 
 namespace DentalServices.Application;

@@ -4,10 +4,6 @@ using System.Linq;
 using System.Numerics;
 using DentalBaseDotNet;
 using DentalData;
-using DentalData.Movement;
-using DentalData.Utils;
-using DentalData.ViewerObject.ViewerFunctionalities;
-using DentalData.ViewerObject.ViewerFunctionalities.Bounding;
 using EnumerableExtensions;
 
 namespace DentalServices.Application.ToothMismatchSolver;
