@@ -24,6 +24,7 @@ public static class BackendHost
         var app = builder.Build();
         LegalDocuments.Map(app);
         app.MapGrpcService<ModelRepoBackend>();
+        app.MapGrpcService<MeshBackend>();
         return app;
     }
 }

@@ -33,6 +33,12 @@ namespace DentalConfig
             Trace.WriteLine(sessionEvent, "SessionEvent");
         }
 
+        public static void HandleException(Exception exc, bool hidden = false, string context = null)
+        {
+            ReportedExceptions.Enqueue(exc);
+            Trace.WriteLine($"{context}: {exc}", "ErrorReport");
+        }
+
         public static void HandleExceptionHiddenButReportAsOnlineServiceError(Exception exc, string context)
         {
             ReportedExceptions.Enqueue(exc);
@@ -80,6 +86,12 @@ namespace DentalData
         public string CloudLegalDocumentClientLicenseModel { get; set; } = "any";
         public string CloudLegalDocumentClientBrandingId { get; set; } = "generic";
         public string CloudLegalDocumentClientEntity { get; set; } = "gmbh";
+    }
+
+    /// <summary> The program's viewer state; a customer id of 0 is an in-house installation. </summary>
+    public static class Viewer
+    {
+        public static int CustomerID { get; set; }
     }
 }
 

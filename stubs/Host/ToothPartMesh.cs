@@ -37,6 +37,9 @@ public class ToothPartMesh
 
     public int? TriangleCount => NativeMesh.TriangleCount(MeshPtr);
 
+    /// <summary>The mesh's texture as a JPEG image; the stand-in's meshes have no texture, so the buffer is null.</summary>
+    public (byte[] buffer, Solveren.Rpc.ImageFormat format) GetTexture2DJpegImage() => (null, Solveren.Rpc.ImageFormat.Jpeg);
+
     /// <summary>The part's own mesh, not a copy; null for a null part or a part without a mesh.</summary>
     public static ToothPartMesh FromToothPart(ToothPart toothPart)
     {

@@ -15,4 +15,24 @@ public static class ApplicationSettings
     public static int CloudBackendConnectivityDelaySendTestForSimulationOfHighPingMS { get; set; }
 
     public static int CloudBackendConnectivityDentalServiceHttpClientHandlerLoggingLevel { get; set; }
+
+    /// <summary> Temporary folder of the program (debug copies of meshes go below it). </summary>
+    public static string TEMP { get; set; } = Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar);
+
+    public static bool MeshSaveToDebugFile { get; set; }
+
+    public static bool CloudBackendMeshSaveToDebugFile { get; set; }
+
+    public static bool CloudBackendMeshWithTextures { get; set; } = true;
+
+    public static bool CloudBackendMeshIgnoreCacheForUpload { get; set; }
+
+    public static int CloudBackendMeshDelayUploadArtificiallyMS { get; set; }
+
+    public static int CloudBackendMeshServiceMaxBlobSizeBytes { get; set; } = 512 * 1024 * 1024;
+
+    /// <summary> Vertices per KB of a compressed mesh, for upload time estimates; must be positive. </summary>
+    public static int CloudBackendMeshVerticesPerKByte { get; set; } = 40;
+
+    public static int CloudBackendThroughputFallbackUploadBytesPerSecond { get; set; } = 1_000_000;
 }

@@ -94,7 +94,7 @@ internal class RemoteMeshService {
         
         string filePath = debugDirectory + "\\" + FileUtil.MakeValidFileName(debugFileName) + ".obj";
         ErrorReporting.AddSessionEventForDentalCADRPC($"CloudBackendMeshSaveToDebugFile(meshKey={meshKey}, FileName={filePath})", false, null, operationDescription, null, requestReason?.ToSessionEventString());
-        return DentalBaseNative.MeshFileIO_save_mesh_to_file(meshPtr, MeshFileFormat.MeshFileFormat_OBJ, filePath);
+        return DentalBaseNative.MeshFileIO_save_mesh_to_file(meshPtr, MeshFileFormat.MeshFileFormat_OBJ, filePath, 0);
     }
     
     /// <summary>
