@@ -46,6 +46,8 @@ public class DentalServiceFactory : DentalServiceFactoryBase, IDentalServiceOwne
         }
     }
 
+    public override Task<IImageFeatureDetectionService> CreateImageFeatureDetectionService() => RemoteImageFeatureDetectionService.ForInvokerAsync(Invoker, this);
+
     public override IModelRepoService CreateModelRepoService() => RemoteModelRepoService.ForInvoker(Invoker, this);
 
     /// <summary> Authorises the operation for the signed-in user under a new use case. </summary>

@@ -33,6 +33,12 @@ namespace DentalConfig
             Trace.WriteLine(sessionEvent, "SessionEvent");
         }
 
+        public static void HandleException(Exception exc, bool hidden = false, string context = null)
+        {
+            ReportedExceptions.Enqueue(exc);
+            Trace.WriteLine($"{context}: {exc}", "ErrorReport");
+        }
+
         public static void HandleExceptionHiddenButReportAsOnlineServiceError(Exception exc, string context)
         {
             ReportedExceptions.Enqueue(exc);

@@ -12,6 +12,9 @@ public static class ApplicationSettings
 
     public static long CloudBackendModelRepoMaxBlobSizeBytes { get; set; } = 512L * 1024 * 1024;
 
+    /// <summary> The model file of the local face-landmark detector (smile design). </summary>
+    public static string SmileDesignDetectionModelFileNameFullPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "SmileDesign", "face-landmarks.model");
+
     public static int CloudBackendConnectivityDelaySendTestForSimulationOfHighPingMS { get; set; }
 
     public static int CloudBackendConnectivityDentalServiceHttpClientHandlerLoggingLevel { get; set; }

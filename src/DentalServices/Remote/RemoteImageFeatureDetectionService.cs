@@ -7,6 +7,7 @@ using Solveren.Rpc;
 using Solveren.Rpc.Ai.Imagefeaturedetection.V1;
 using Google.Protobuf;
 using Grpc.Core;
+using Grpc.Core.Utils;
 using ImageFeatureDetectionDotNet.SmileDesign;
 using Hash = Solveren.Rpc.Hash;
 using Point = System.Drawing.Point;
