@@ -46,6 +46,8 @@ public class DentalServiceFactory : DentalServiceFactoryBase, IDentalServiceOwne
         }
     }
 
+    public override Task<IImageFeatureDetectionService> CreateImageFeatureDetectionService() => RemoteImageFeatureDetectionService.ForInvokerAsync(Invoker, this);
+
     public override IModelRepoService CreateModelRepoService() => RemoteModelRepoService.ForInvoker(Invoker, this);
 
     /// <summary> The mesh cache client on the same channel (the remote services make their own for their calls). </summary>
