@@ -48,6 +48,12 @@ public class DentalServiceFactory : DentalServiceFactoryBase, IDentalServiceOwne
 
     public override IModelRepoService CreateModelRepoService() => RemoteModelRepoService.ForInvoker(Invoker, this);
 
+    public override IMidasSegmentationService CreateMidasSegmentationService() => RemoteMidasSegmentationService.ForInvoker(Invoker, this);
+
+    public override IAlignMidasSegmentationService CreateAlignMidasSegmentationService() => RemoteAlignMidasSegmentationService.ForInvoker(Invoker, this);
+
+    public override IMultiToothSegmentationService CreateMultiToothSegmentationService() => RemoteMultiToothSegmentationService.ForInvoker(Invoker, this);
+
     /// <summary> The mesh cache client on the same channel (the remote services make their own for their calls). </summary>
     internal RemoteMeshService CreateMeshService() => RemoteMeshService.ForInvoker(Invoker());
 

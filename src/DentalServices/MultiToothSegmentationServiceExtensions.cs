@@ -1,5 +1,6 @@
 using DentalBaseDotNet;
 using DentalData;
+using DentalData.Midas;
 using Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1;
 
 namespace DentalServices;
@@ -23,5 +24,7 @@ public static class MultiToothSegmentationServiceExtensions
                                       fdiToothNumbers,
                                       DentalData.Config.ApplicationSettings.CloudBackendMultiToothSegmentationPerformAutoDetectionSkipPenalty,
                                       SegmentationContext.Default,
-                                      progress);
+                                      progress,
+                                      cancellationToken,
+                                      requestReason);
 }

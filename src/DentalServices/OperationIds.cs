@@ -11,6 +11,7 @@ public static class OperationIds
     public static readonly OperationId ModelRepoPullParameters = new("model-repo.pull-parameters");
     public static readonly OperationId ModelRepoPullParametersCtJawboneSegmentation = new("model-repo.pull-parameters-ct-jawbone-segmentation");
     public static readonly OperationId ModelRepoPullParametersCtToMeshAlignment = new("model-repo.pull-parameters-ct-to-mesh-alignment");
+    public static readonly OperationId MultiToothSegmentationPerformAutoDetection = new("multi-tooth-segmentation.perform-auto-detection");
     public static readonly OperationId SmileVidGenerateVideo = new("smile-vid.generate-video");
     public static readonly OperationId SmileVidGetPatientId = new("smile-vid.get-patient-id");
     public static readonly OperationId SmileVidPullBite = new("smile-vid.pull-bite");

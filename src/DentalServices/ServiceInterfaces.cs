@@ -14,6 +14,11 @@ public interface ICrownDesignService : IDentalService
 
 public interface IMidasSegmentationService : IDentalService
 {
+    Task<MidasSegmentationResult> ExecuteSegmentationAsync(ToothPartMesh inputMesh, bool isUpperJaw, string inputFilename, Solveren.Rpc.Ai.Midassegmentation.V1.MidasQuality outputQuality, bool ignoreCachedResults);
+
+    Task<MidasSegmentationStreamResult> ExecuteSegmentationIntactAsync(ToothPartMesh inputMesh, bool isUpperJaw, string inputFilename, Solveren.Rpc.Ai.Midassegmentation.V1.MidasQuality outputQuality);
+
+    Task<MidasSegmentationWithToothExtractionResult> ExecuteSegmentationExtractingTeethAsync(ToothPartMesh inputMesh, bool isUpperJaw, MidasToothExtractionParameters extractionParameters, string inputFilename, Solveren.Rpc.Ai.Midassegmentation.V1.MidasQuality outputQuality);
 }
 
 public interface IImageFeatureDetectionService : IDentalService
@@ -22,6 +27,7 @@ public interface IImageFeatureDetectionService : IDentalService
 
 public interface IAlignMidasSegmentationService : IDentalService
 {
+    Task<SegmentJawsResult> SegmentJaws(ToothPartMesh lowerJaw, ToothPartMesh upperJaw, Solveren.Rpc.Ai.Alignmidassegmentation.V1.TeethSearchType teethSearchType, IScanMetadata metadata, Solveren.Rpc.Ai.Alignmidassegmentation.V1.SegmentationOutputMode outputMode, DentalBaseDotNet.AsyncOperationWatchDog watchDog);
 }
 
 public interface ICrownGenerationService : IDentalService
@@ -38,4 +44,6 @@ public interface ISmilePhotoService : IDentalService
 
 public interface IMultiToothSegmentationService : IDentalService
 {
+    /// <summary> The position of each requested tooth (FDI numbers) found in the jaw scan; a tooth not found is absent. </summary>
+    Task<Dictionary<int, DentalBaseDotNet.Vec3>> PerformAutoDetection(ToothPartMesh jawScan, DentalData.Midas.JawType jawType, HashSet<int> fdiToothNumbers, float? skipPenalty, Solveren.Rpc.Dentalbase.Multitoothsegmentation.V1.SegmentationContext segmentationContext, IProgress<string> progress, CancellationToken cancellationToken, ServiceRequestReason requestReason);
 }

@@ -25,6 +25,9 @@ public static class BackendHost
         LegalDocuments.Map(app);
         app.MapGrpcService<ModelRepoBackend>();
         app.MapGrpcService<MeshBackend>();
+        app.MapGrpcService<MidasSegmentationBackend>();
+        app.MapGrpcService<AlignMidasSegmentationBackend>();
+        app.MapGrpcService<MultiToothSegmentationBackend>();
         return app;
     }
 }

@@ -56,4 +56,7 @@ public static class ApplicationSettings
     public static int CloudBackendMeshVerticesPerKByte { get; set; } = 40;
 
     public static int CloudBackendThroughputFallbackUploadBytesPerSecond { get; set; } = 1_000_000;
+
+    /// <summary> Penalty for a skipped tooth position in the backend's tooth detection; null leaves it to the backend. </summary>
+    public static float? CloudBackendMultiToothSegmentationPerformAutoDetectionSkipPenalty { get; set; }
 }
