@@ -26,6 +26,9 @@ public static class BackendHost
         app.MapGrpcService<ImageFeatureDetectionBackend>();
         app.MapGrpcService<ModelRepoBackend>();
         app.MapGrpcService<MeshBackend>();
+        app.MapGrpcService<MidasSegmentationBackend>();
+        app.MapGrpcService<AlignMidasSegmentationBackend>();
+        app.MapGrpcService<MultiToothSegmentationBackend>();
         return app;
     }
 }
