@@ -35,7 +35,8 @@ public static class AuthenticationUtils
 
     public static Task<HttpRequestMessage> CreateAuthenticationRequestMessage(HttpMethod method, string url, string useCaseId, ServiceRequestReason requestReason)
     {
-        var message = new HttpRequestMessage(method, url);
+        // Asks for HTTP/2 as HttpClient does: the client's defaults apply only to the requests it creates itself.
+        var message = new HttpRequestMessage(method, url) { Version = HttpClient.DefaultRequestVersion, VersionPolicy = HttpClient.DefaultVersionPolicy };
         foreach (var (key, value) in Headers(null, requestReason, useCaseId))
             message.Headers.TryAddWithoutValidation(key, value);
         return Task.FromResult(message);

@@ -110,7 +110,7 @@ public static class SolverenNotificationWithRelationToOnlinePortals
                 break;
             // Returning true without showing anything tells the caller the exception is handled,
             // so no further message appears.
-            case DentalServiceIgnoreAndContinueException: // do not show notification for this exception
+            case DentalServiceIgnoreAndContinueException and not DentalServiceReportSolverenNotificationWithRelationToOnlinePortals: // do not show notification for this exception
                 return true;
             case DentalServiceHiddenUserFeedbackFailedException:
                 return true;

@@ -23,6 +23,7 @@ public static class BackendHost
 
         var app = builder.Build();
         LegalDocuments.Map(app);
+        AvailableOperations.Map(app);
         app.MapGrpcService<ModelRepoBackend>();
         return app;
     }

@@ -12,6 +12,7 @@ namespace DentalConfig
         public Assembly AssemblyForVersion { get; set; } = typeof(ApplicationSettingsProviderBase).Assembly;
         public int EngineBuild { get; set; } = 1;
         public string LanguageId { get; set; } = "en";
+        public string VendorProductName { get; set; }
     }
 
     public static partial class ConfigBase
@@ -37,6 +38,13 @@ namespace DentalConfig
         {
             ReportedExceptions.Enqueue(exc);
             Trace.WriteLine($"{context}: {exc}", "ErrorReport");
+        }
+
+        /// <summary> An exception the program reports (kept with the others); <paramref name="hidden"/> reports it without telling the user. </summary>
+        public static void HandleException(Exception exc, bool hidden = false, string context = null)
+        {
+            ReportedExceptions.Enqueue(exc);
+            Trace.WriteLine($"{context}{(hidden ? " (hidden)" : "")}: {exc}", "ErrorReport");
         }
 
         // Session events of the calls to the dental services. The overloads follow the call shapes of the

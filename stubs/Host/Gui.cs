@@ -1,5 +1,6 @@
-// Stand-in for the CAD program's GUI pieces that this library names: translation, icons, commands and
-// the few WPF types. Nothing is drawn; texts are looked up in an in-memory table that tests or the host may fill.
+// Stand-in for the CAD program's GUI pieces that this library names: translation, icons, commands,
+// notifications and the few WPF types. Nothing is drawn; texts are looked up in an in-memory table that tests or
+// the host may fill, notifications are kept in memory and written to Trace.
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 
@@ -17,6 +18,9 @@ namespace DentalConfig
             text = translated;
             return true;
         }
+
+        /// <summary> The translated text; an unknown key stands for itself. </summary>
+        public string this[string key] => key != null && Texts.TryGetValue(key, out var translated) ? translated : key;
 
         /// <summary> The translated format filled with the arguments; an unknown key stands for itself. </summary>
         public string StringFormat(string key, params object[] args)
@@ -44,6 +48,27 @@ namespace DentalGUIHelper
         public event EventHandler CanExecuteChanged { add { } remove { } }
         public bool CanExecute(object parameter) => canExecute?.Invoke(parameter) ?? true;
         public void Execute(object parameter) => execute(parameter);
+    }
+
+    /// <summary> The CAD program's notification pop-ups: what would be shown is kept in <see cref="Shown"/> and written to Trace. </summary>
+    public static class SolverenNotification
+    {
+        public record Notification(string Message, string Title, string IconKeyword, bool ForceShow, IReadOnlyList<DentalServices.SolverenNotificationAction> Actions, string QrCodeString);
+
+        public static System.Collections.Concurrent.ConcurrentQueue<Notification> Shown { get; } = new();
+
+        public static void Show(string message, string title, System.Windows.MessageBoxImage icon, bool forceShow = false)
+            => Show(message, title, MessageBoxImageToIconKeyword(icon), forceShow, [], null);
+
+        public static void Show(string message, string title, string iconKeyword, bool forceShow, List<DentalServices.SolverenNotificationAction> actions, string qrCodeString)
+        {
+            Shown.Enqueue(new Notification(message, title, iconKeyword, forceShow, actions?.ToArray() ?? [], qrCodeString));
+            System.Diagnostics.Trace.WriteLine($"[{iconKeyword}] {title}: {message}{(qrCodeString == null ? "" : " QR=" + qrCodeString)}", "Notification");
+        }
+
+        /// <summary> The icon keyword of a message-box image: its name, none for <see cref="System.Windows.MessageBoxImage.None"/>. </summary>
+        public static string MessageBoxImageToIconKeyword(System.Windows.MessageBoxImage icon)
+            => icon == System.Windows.MessageBoxImage.None ? "" : icon.ToString();
     }
 }
 

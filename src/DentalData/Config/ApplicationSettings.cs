@@ -15,4 +15,29 @@ public static class ApplicationSettings
     public static int CloudBackendConnectivityDelaySendTestForSimulationOfHighPingMS { get; set; }
 
     public static int CloudBackendConnectivityDentalServiceHttpClientHandlerLoggingLevel { get; set; }
+
+    /// <summary> Name of the backend environment shown in notifications and QR strings; any other than "Production" is shown with the message. </summary>
+    public static string CloudBackendAddressEnvironment { get; set; } = "Local";
+
+    public static bool CloudBackendConnectivityTotalCreditsAPIEnabled { get; set; } = true;
+
+    public static TimeSpan CloudBackendConnectivityTotalCreditsRefreshInterval { get; set; } = TimeSpan.FromMinutes(10);
+
+    public static TimeSpan CloudBackendConnectivityTotalCreditsRefreshIntervalSoon { get; set; } = TimeSpan.FromMinutes(1);
+
+    /// <summary> Operation ids that may be listed; null lists every one. </summary>
+    public static string[] CloudBackendListedServicesWhitelist { get; set; }
+
+    /// <summary> Operation ids that are never listed; null drops none. </summary>
+    public static string[] CloudBackendListedServicesBlacklist { get; set; }
+
+    public static bool CloudBackendSolverenNotificationWithRelationToOnlinePortalsSendErrorReport { get; set; } = true;
+
+    public static bool CloudBackendSolverenNotificationWithRelationToOnlinePortalsSendErrorReportForOutOfQuota { get; set; }
+
+    public static bool CloudBackendSolverenNotificationShowQRCode { get; set; } = true;
+
+    public static bool SolverenNotificationQRCodeEnabled { get; set; } = true;
+
+    public static bool CloudBackendLinkToSolverenNotificationWithRelationToOnlinePortals { get; set; } = true;
 }

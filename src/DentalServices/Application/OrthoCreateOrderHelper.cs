@@ -74,10 +74,10 @@ namespace DentalServices.Application
             // locale.
             url += "&Now=" + now.ToUniversalTime().ToString("yyyy-MM-dd-HH-mm-ss", CultureInfo.InvariantCulture);
             string solverenNotification = SolverenNotificationWithRelationToOnlinePortals.QRCodeGenerateSolverenNotificationString(
-                productFamily: "",
-                currentProduct: "",
-                currentModule: "",
-                additionalInformation1: "OrthoCreateOrder",
+                message: "",
+                title: "",
+                iconKeyword: "",
+                reason: "OrthoCreateOrder",
                 null,
                 null,
                 null,

@@ -74,7 +74,7 @@ namespace DentalServices.Application
                     throw;
 
                 SolverenNotificationWithRelationToOnlinePortals.Show(ConfigBase.Translation["DentalServices.SmileVidModel.Notification.ScanUploadFailed"],
-                    ConfigBase.Translation["DentalServices.SmileVidModel.Notification.ScanUploadFailed.Title"], MessageBoxImage.None, showEmail: true, emailSubject: "ScanUploadFailed", ex);
+                    ConfigBase.Translation["DentalServices.SmileVidModel.Notification.ScanUploadFailed.Title"], MessageBoxImage.None, forceShow: true, reason: "ScanUploadFailed", ex);
                 ErrorReporting.AddSessionEventForDentalCADRPC(ex.Message, nameof(SmileVidModel), nameof(UploadInitialBite), false,requestReason: requestReason.Reason);
                 return OrthoErrorCode.UploadError;
             }
@@ -116,7 +116,7 @@ namespace DentalServices.Application
                     throw;
 
                 SolverenNotificationWithRelationToOnlinePortals.Show(ConfigBase.Translation["DentalServices.SmileVidModel.Notification.SegmentationFailed"],
-                    ConfigBase.Translation["DentalServices.SmileVidModel.Notification.SegmentationFailed.Title"], MessageBoxImage.None, showEmail: true, emailSubject: "SegmentationFailed", ex);
+                    ConfigBase.Translation["DentalServices.SmileVidModel.Notification.SegmentationFailed.Title"], MessageBoxImage.None, forceShow: true, reason: "SegmentationFailed", ex);
                 ErrorReporting.AddSessionEventForDentalCADRPC(ex.Message, nameof(SmileVidModel), nameof(PullSegmentedJaw), false, requestReason: requestReason.Reason);
                 return OrthoErrorCode.DownloadError;
             }
@@ -319,7 +319,7 @@ namespace DentalServices.Application
                     throw;
 
                 SolverenNotificationWithRelationToOnlinePortals.Show(ConfigBase.Translation["DentalServices.SmileVidModel.Notification.RestorativesUploadFailed"],
-                    ConfigBase.Translation["DentalServices.SmileVidModel.Notification.RestorativesUploadFailed.Title"], MessageBoxImage.None, showEmail: true, emailSubject: "RestorativesUploadFailed", ex);
+                    ConfigBase.Translation["DentalServices.SmileVidModel.Notification.RestorativesUploadFailed.Title"], MessageBoxImage.None, forceShow: true, reason: "RestorativesUploadFailed", ex);
                 ErrorReporting.AddSessionEventForDentalCADRPC(ex.Message, nameof(SmileVidModel), "UploadRestorativesForSmileVid", false, requestReason: requestReason.Reason);
                 return OrthoErrorCode.UploadError;
             }
@@ -525,7 +525,7 @@ namespace DentalServices.Application
                     throw;
 
                 SolverenNotificationWithRelationToOnlinePortals.Show(ConfigBase.Translation["DentalServices.OrthoFiposModel.Notification.ChangingToothNumbersFailed"],
-                    ConfigBase.Translation["DentalServices.OrthoFiposModel.Notification.ChangingToothNumbersFailed.Title"], MessageBoxImage.None, showEmail: true, emailSubject: "ChangingToothNumbersFailed", ex);
+                    ConfigBase.Translation["DentalServices.OrthoFiposModel.Notification.ChangingToothNumbersFailed.Title"], MessageBoxImage.None, forceShow: true, reason: "ChangingToothNumbersFailed", ex);
                 ErrorReporting.AddSessionEventForDentalCADRPC(ex.Message, nameof(OrthoFiposModel), nameof(ChangeToothNumbers), false, requestReason: requestReason.Reason);
                 return OrthoErrorCode.DownloadError;
             }
@@ -544,7 +544,7 @@ namespace DentalServices.Application
             catch (Exception ex)
             {
                 SolverenNotificationWithRelationToOnlinePortals.Show(ConfigBase.Translation["DentalServices.SmileVidModel.Notification.RemoveTeeth"],
-                    ConfigBase.Translation["DentalServices.SmileVidModel.Notification.RemoveTeeth.Title"], MessageBoxImage.None, showEmail: true, emailSubject: "RemoveTeethFailed", ex);
+                    ConfigBase.Translation["DentalServices.SmileVidModel.Notification.RemoveTeeth.Title"], MessageBoxImage.None, forceShow: true, reason: "RemoveTeethFailed", ex);
                 ErrorReporting.AddSessionEventForDentalCADRPC(ex.Message, requestReason: requestReason.Reason);
                 return OrthoErrorCode.DownloadError;
             }
@@ -597,7 +597,7 @@ namespace DentalServices.Application
                 // When ShowForDentalServiceRelatedTaskException returns false, the exception goes
                 // to HandleException instead.
                 if (!SolverenNotificationWithRelationToOnlinePortals.ShowForDentalServiceRelatedTaskException(ex, userMessage,
-                       "SmileDesign.SmileVid.VideoUpload.Title.Generic", "SmileDesign.SmileVid.VideoUpload", "SmileVidVideoUpload", requestReason: requestReason))
+                       "SmileDesign.SmileVid.VideoUpload.Title.Generic", "SmileDesign.SmileVid.VideoUpload", "SmileVidVideoUpload", serviceRequestReason: requestReason))
                 {
                     ErrorReporting.HandleException(new Exception("SmileDesign.SmileVid.VideoUpload.Failed", ex), true,
                         $"{sessionInfoString}, ServiceRequestReason={requestReason?.ToSessionEventString()}");
@@ -640,7 +640,7 @@ namespace DentalServices.Application
             {
                 string userMessage = ConfigBase.Translation.StringFormat("SmileDesign.SmileVid.GenerateVideo.Failed.Warning", patientId, string.Empty);
                 if (!SolverenNotificationWithRelationToOnlinePortals.ShowForDentalServiceRelatedTaskException(ex, userMessage,
-                       "SmileDesign.SmileVid.GenerateVideo.Title.Generic", "SmileDesign.SmileVid.GenerateVideo", "SmileVidGenerateVideo", requestReason: requestReason))
+                       "SmileDesign.SmileVid.GenerateVideo.Title.Generic", "SmileDesign.SmileVid.GenerateVideo", "SmileVidGenerateVideo", serviceRequestReason: requestReason))
                 {
                     ErrorReporting.HandleException(new Exception("SmileDesign.SmileVid.GenerateVideo.Failed", ex), true,
                         $"{sessionInfoString}, ServiceRequestReason={requestReason?.ToSessionEventString()}");
