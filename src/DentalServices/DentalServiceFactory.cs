@@ -50,6 +50,8 @@ public class DentalServiceFactory : DentalServiceFactoryBase, IDentalServiceOwne
 
     public override IModelRepoService CreateModelRepoService() => RemoteModelRepoService.ForInvoker(Invoker, this);
 
+    public override ISolverenOrthoService CreateSolverenOrthoService() => RemoteSolverenOrthoService.ForInvoker(Invoker, this);
+
     public override IMidasSegmentationService CreateMidasSegmentationService() => RemoteMidasSegmentationService.ForInvoker(Invoker, this);
 
     public override IAlignMidasSegmentationService CreateAlignMidasSegmentationService() => RemoteAlignMidasSegmentationService.ForInvoker(Invoker, this);

@@ -49,8 +49,23 @@ public interface ICrownGenerationService : IDentalService
 {
 }
 
+/// <summary> Ortho planning on the backend: a patient's bites, segmentation, restoratives and FIPOS plan. </summary>
 public interface ISolverenOrthoService : IDentalService
 {
+    Task<PatientId> PushInitialBite(string initialId, ToothPartMesh lowerJaw, ToothPartMesh upperJaw, IScanMetadata metadata);
+    Task PushBite(PatientId iid, Solveren.Rpc.Restoplan.OperationStep step, Stream alfStream);
+    Task<IReadOnlyList<Solveren.Rpc.Restoplan.OperationStep>> GetCompletedOperationSteps(PatientId iid);
+    Task<FindPatientResult> FindPatient(string initialId);
+    Task<PullBiteResult> PullBite(PatientId iid, Solveren.Rpc.Restoplan.OperationStep step, bool forceRecreate);
+    Task<SegmentedJawPair> PullSegmentedBite(PatientId iid, bool forceRecreate, Solveren.Rpc.Restoplan.SegmentedBiteToothShape toothShape);
+    Task<IReadOnlyDictionary<int, ToothPartMesh>> PullRestoratives(PatientId iid);
+    Task ResetPatientData(PatientId iid, Solveren.Rpc.Restoplan.OperationStep step);
+    Task PushRestoratives(PatientId iid, IReadOnlyCollection<RestorativeToothPartMesh> restoratives, IReadOnlyCollection<int> nonMovableTeethFdi, Solveren.Rpc.Exoortho.V1.FiposEngineProductType fiposEngineType, RxFormParameters rxFormParameters);
+    Task ChangeToothNumbers(PatientId iid, IReadOnlyDictionary<int, int> toothNumberRemapping, Solveren.Rpc.Restoplan.OperationStep step);
+    Task RemoveTeeth(PatientId iid, IReadOnlySet<int> toothNumbers, Solveren.Rpc.Restoplan.OperationStep step = Solveren.Rpc.Restoplan.OperationStep.Segmented);
+    Task<FiposResult> PullFipos(PatientId iid, bool forceRecreate);
+    Task<PushFeedbackResponse> PushFeedback(PatientId iid, string pullFiposRequestId, IReadOnlyCollection<RestorativeToothPartMesh> restoratives, Solveren.Rpc.Exoortho.V1.RxFormData rxFormData, bool planningFinished);
+    Task UnlockPatient(PatientId iid);
 }
 
 public interface ISmilePhotoService : IDentalService

@@ -6,6 +6,7 @@ using Solveren.Rpc.Restoplan;
 using welnodor.Maintenance;
 using Google.Protobuf;
 using Grpc.Core;
+using Grpc.Core.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -426,13 +427,13 @@ internal class RemoteSolverenOrthoService : RemoteDentalService, ISolverenOrthoS
             {
                 request.Ipr = new Solveren.Rpc.Exoortho.V1.IprSettings
                 {
-                    Lower = new IprJawSettings
+                    Lower = new Solveren.Rpc.Exoortho.V1.IprJawSettings
                     {
                         Anterior = ConvertIprType(iprSettings.Lower.Anterior),
                         PosteriorLeft = ConvertIprType(iprSettings.Lower.PosteriorLeft),
                         PosteriorRight = ConvertIprType(iprSettings.Lower.PosteriorRight)
                     },
-                    Upper = new IprJawSettings
+                    Upper = new Solveren.Rpc.Exoortho.V1.IprJawSettings
                     {
                         Anterior = ConvertIprType(iprSettings.Upper.Anterior),
                         PosteriorLeft = ConvertIprType(iprSettings.Upper.PosteriorLeft),
@@ -635,15 +636,15 @@ internal class RemoteSolverenOrthoService : RemoteDentalService, ISolverenOrthoS
         }
 
         ErrorReporting.AddSessionEventForDentalCADRPC("Executing", false, iid: CurrentUseCaseId, additional: requestReason?.ToSessionEventString());
-        // planningFinished true marks the plan Signed, and false keeps it Working.
+        // planningFinished true marks the plan Complete, and false keeps it at Default.
         var request = new PushFeedbackRequest
         {
             Iid = iid.ToIid(),
             RestorativeObjects = { restorativeObjects },
             PullFiposRequestId = pullFiposRequestId,
             PlanningStatus = planningFinished
-                                 ? Solveren.Rpc.Exoortho.V1.PlanningStatus.Signed
-                                 : Solveren.Rpc.Exoortho.V1.PlanningStatus.Working,
+                                 ? Solveren.Rpc.Exoortho.V1.PlanningStatus.Complete
+                                 : Solveren.Rpc.Exoortho.V1.PlanningStatus.Default,
             RxForm = rxFormData
         };
 
