@@ -26,6 +26,16 @@ public static class AuthenticationUtils
         return Task.FromResult(Headers(operationId, requestReason, useCaseId));
     }
 
+    /// <summary> Authorises an operation on a number of crowns; the count goes with the headers. </summary>
+    public static async Task<KeyValuePair<string, string>[]> AuthenticateOperation(OperationId operationId, string remoteAddress, int crownCount, ServiceRequestReason requestReason, string useCaseId, CancellationToken cancellationToken)
+    {
+        var headers = await AuthenticateOperation(operationId, remoteAddress, requestReason, useCaseId, cancellationToken).ConfigureAwait(false);
+        return [.. headers, new(CrownCountHeader, crownCount.ToString(System.Globalization.CultureInfo.InvariantCulture))];
+    }
+
+    /// <summary> The number of crowns an operation is authorised for. </summary>
+    public const string CrownCountHeader = "WelnodorRpcHost-CrownCount";
+
     /// <summary> Headers for calls that relay an operation authorised before (jobs, finding earlier results). </summary>
     public static Task<KeyValuePair<string, string>[]> GetRelayAuthenticationHeaders(ServiceRequestReason requestReason, string useCaseId, bool hiddenCall)
     {

@@ -1,11 +1,12 @@
 namespace DentalServices;
 
 /// <summary> An operation the signed-in user may run on the backend, as the web portal lists it. </summary>
-public class BackendFeatureOperation(OperationId id, bool isHidden, TimeSpan? expectedDuration)
+public class BackendFeatureOperation(OperationId id, bool isHidden, double expectedDuration)
 {
     public OperationId Id { get; } = id;
     public bool IsHidden { get; } = isHidden;
-    public TimeSpan? ExpectedDuration { get; } = expectedDuration;
+    /// <summary> How long the operation usually takes, in seconds; 0 when unknown. </summary>
+    public double ExpectedDuration { get; } = expectedDuration;
 
     /// <summary> An operation id made readable: "model-repo.pull-parameters" gives "Model repo: pull parameters". </summary>
     public static string GetDisplayString(string operationName)

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using DentalBaseDotNet;
 using Solveren.Rpc.Ai.Crowngeneration.V2;
 

@@ -25,6 +25,7 @@ public static class BackendHost
         LegalDocuments.Map(app);
         app.MapGrpcService<ModelRepoBackend>();
         app.MapGrpcService<MeshBackend>();
+        app.MapGrpcService<CrownGenerationBackend>();
         return app;
     }
 }

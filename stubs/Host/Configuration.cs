@@ -17,6 +17,9 @@ namespace DentalConfig
     public static partial class ConfigBase
     {
         public static ApplicationSettingsProviderBase ApplicationSettings { get; set; } = new DentalData.ApplicationSettingsProviderCAD();
+
+        /// <summary> The program is being shut down hard; errors are no longer reported. </summary>
+        public static bool HasHardShutdownStarted { get; set; }
     }
 
     public static class ErrorReporting

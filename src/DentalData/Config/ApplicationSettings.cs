@@ -56,4 +56,24 @@ public static class ApplicationSettings
     public static int CloudBackendMeshVerticesPerKByte { get; set; } = 40;
 
     public static int CloudBackendThroughputFallbackUploadBytesPerSecond { get; set; } = 1_000_000;
+
+    public static int CloudBackendThroughputFallbackDownloadBytesPerSecond { get; set; } = 1_000_000;
+
+    /// <summary> Seconds a crown generation takes on the backend when the backend's features do not say. </summary>
+    public static double CloudBackendCrownGenerationEstimatedDuration { get; set; } = 60;
+
+    /// <summary> Share of the estimated duration that each tooth beyond the first adds. </summary>
+    public static double CloudBackendCrownGenerationEstimatedDurationFactorPerAdditionalTooth { get; set; } = 0.25;
+
+    /// <summary> Measure the connection before a crown generation when no upload rate is known. </summary>
+    public static bool CloudBackendCrownGenerationMeasureThroughputRequired { get; set; }
+
+    /// <summary> Triangles of a generated crown, for download time estimates. </summary>
+    public static int CloudBackendCrownGenEstimatedNumberOfTrianglesForCrown { get; set; } = 20_000;
+
+    /// <summary> Debug: a positive value fails each crown generation with DeadlineExceeded after that many seconds. </summary>
+    public static int CloudBackendCrownGenerationDebugSimulateCalculationFailureAfterSecondsInDownloadMeshes { get; set; }
+
+    /// <summary> Show the crown feedback calls with their tooth numbers in the service status monitor. </summary>
+    public static bool CloudBackendCrownGenerationReportAcceptedCrownShown { get; set; }
 }

@@ -1,16 +1,12 @@
-using Apollo.Client.Services.Identity;
 using DentalBaseDotNet;
 using DentalConfig;
 using DentalData;
 using DentalData.Config;
-using DentalService.Monitoring;
-using DentalUtils;
 using EnumerableExtensions;
 using Solveren.Rpc;
 using Solveren.Rpc.Ai.Crowngeneration.Common;
 using Solveren.Rpc.Ai.Crowngeneration.V2;
 using Solveren.Rpc.Mesh.V1;
-using SolverenGrpcClientBase.Advanced;
 using Google.Protobuf;
 using Google.Protobuf.Collections;
 using Google.Protobuf.WellKnownTypes;
@@ -49,7 +45,7 @@ namespace DentalServices.Remote
             // current at that moment.
             _meshCache = new RemoteMeshService(
                 CreateRpcClient(invoker => new Solveren.Rpc.Mesh.V1.MeshService.MeshServiceClient(invoker)), 
-                getUseCaseId: () => CurrentUseCaseId);
+                useCaseIdAccessor: () => CurrentUseCaseId);
         }
 
         public override bool RemoteServiceRequiresCaseTracking => false;
@@ -121,7 +117,7 @@ namespace DentalServices.Remote
                 {
                     Metadata = Messages.ToMessage(Messages.ScanMetadata()),
                     CacheControl = cacheControl,
-                    MockMode = mockMode ? MockingMethod.Request : MockingMethod.Disabled,
+                    MockMode = mockMode ? MockingMethod.Enabled : MockingMethod.Default,
                     ExportBehavior = exportBehavior,
                 };
                 // Without a case id, Iid keeps its protobuf default.
@@ -274,8 +270,8 @@ namespace DentalServices.Remote
 
                 welnodor.Maintenance.SolverenAppInfo.StatisticsLogUsage("DentalCADRPC_" + GetType().Name + "_GenerateMultiCrownAsyncStart");
                 // Export usage is counted only for behaviors other than Disabled and
-                // EnabledIfDefault.
-                if (exportBehavior != CrownGenerationExportBehavior.Disabled && exportBehavior != CrownGenerationExportBehavior.EnabledIfDefault)
+                // Default.
+                if (exportBehavior != CrownGenerationExportBehavior.Disabled && exportBehavior != CrownGenerationExportBehavior.Default)
                     welnodor.Maintenance.SolverenAppInfo.StatisticsLogUsage("DentalCADRPC_" + GetType().Name + "_MultiCrownExport" + exportBehavior.ToString());
                 DentalConfig.ErrorReporting.AddSessionEventForDentalCADRPC($"GenerateCrownCalculating(APIVersion={APIVersion}{logInfoForCrownCount}, EstimatedDuration={calcTime.TotalSeconds:F0}s, EstimatedDurationOriginal={estimatedDurationOrig.TotalSeconds:F0}s)", false, useCaseId: CurrentUseCaseId, requestReason: requestReason?.ToSessionEventString());
 
@@ -555,7 +551,7 @@ namespace DentalServices.Remote
                     {
                         switch (res.Result.GenerationStep)
                         {
-                            case Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationStep.PreviewMesh:
+                            case Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationStep.Crown:
                                 {
                                     watchDog.ProgressSubStepDone();
 
@@ -917,7 +913,7 @@ namespace DentalServices.Remote
                 // by each use below.
                 var jobs = found.Jobs?.Where(job => job.Status switch
                 {
-                    CrownGenerationJobStatus.Enqueued or CrownGenerationJobStatus.Running => true,
+                    CrownGenerationJobStatus.Idle or CrownGenerationJobStatus.Running => true,
                     _ => false
                 });
                 var runningJobStatus = jobs?.FirstOrDefault()?.Status;
@@ -1097,7 +1093,7 @@ namespace DentalServices.Remote
                             }
                             break;
 
-                        case Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationStep.PreviewMesh:
+                        case Solveren.Rpc.Ai.Crowngeneration.V2.CrownGenerationStep.Crown:
                             {
                                 var key = r.OutputMeshKey?.Hash;
                                 // A preview result without a mesh key yields no crown; only a
