@@ -7,4 +7,7 @@ public static partial class Messages
 {
     /// <summary> The scan metadata message of the scan (null for none); the host's metadata carries no fields yet. </summary>
     public static ScanMetadata ToMessage(this IScanMetadata metadata) => metadata == null ? null : new ScanMetadata();
+
+    /// <summary> The scan metadata of a request that sends its scans by key only and says nothing more about them. </summary>
+    public static IScanMetadata ScanMetadata() => null;
 }

@@ -30,6 +30,7 @@ public static class BackendHost
         app.MapGrpcService<MidasSegmentationBackend>();
         app.MapGrpcService<AlignMidasSegmentationBackend>();
         app.MapGrpcService<MultiToothSegmentationBackend>();
+        app.MapGrpcService<CrownGenerationBackend>();
         return app;
     }
 }

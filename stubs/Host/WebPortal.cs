@@ -103,7 +103,7 @@ namespace Exocad.WebPortalClient.Models
         public IReadOnlyList<CloudOperationInfo> Operations { get; set; } = [];
     }
 
-    public record CloudOperationInfo(string OperationId, bool IsAllowed, bool IsHidden = false, TimeSpan? ExpectedDuration = null);
+    public record CloudOperationInfo(string OperationId, bool IsAllowed, bool IsHidden = false, double ExpectedDuration = 0);
 
     public record Account(string UserId, AccountDetails Details);
 
