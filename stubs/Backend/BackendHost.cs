@@ -31,6 +31,7 @@ public static class BackendHost
         app.MapGrpcService<AlignMidasSegmentationBackend>();
         app.MapGrpcService<MultiToothSegmentationBackend>();
         app.MapGrpcService<CrownGenerationBackend>();
+        app.MapGrpcService<OrthoBackend>();
         return app;
     }
 }

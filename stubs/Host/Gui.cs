@@ -60,6 +60,25 @@ namespace DentalGUIHelper
     }
 
     /// <summary> The CAD program's notification pop-ups: what would be shown is kept in <see cref="Shown"/> and written to Trace. </summary>
+    /// <summary>
+    /// A message box: it is recorded in <see cref="Shown"/> and answered with the next of <see cref="Answers"/> that the
+    /// caller of the stand-in queued, else with its first option (OK).
+    /// </summary>
+    public static class SolverenMessageBox
+    {
+        public record Box(string Text, string Title, System.Windows.MessageBoxButton Button, System.Windows.MessageBoxImage Icon);
+
+        public static System.Collections.Concurrent.ConcurrentQueue<Box> Shown { get; } = new();
+        public static System.Collections.Concurrent.ConcurrentQueue<System.Windows.MessageBoxResult> Answers { get; } = new();
+
+        public static System.Windows.MessageBoxResult Show(string text, string title, System.Windows.MessageBoxButton button, System.Windows.MessageBoxImage icon = System.Windows.MessageBoxImage.None)
+        {
+            Shown.Enqueue(new Box(text, title, button, icon));
+            System.Diagnostics.Trace.WriteLine($"[{icon}] {title}: {text}", "MessageBox");
+            return Answers.TryDequeue(out var answer) ? answer : System.Windows.MessageBoxResult.OK;
+        }
+    }
+
     public static class SolverenNotification
     {
         public record Notification(string Message, string Title, string IconKeyword, bool ForceShow, IReadOnlyList<DentalServices.SolverenNotificationAction> Actions, string QrCodeString);
