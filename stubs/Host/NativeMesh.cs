@@ -3,20 +3,11 @@
 // functions it calls itself. Vertices and triangles are read and written through the library's lossless compressed
 // form ("DBNM", version 1, then a zlib stream of uint32 vertex count, uint32 triangle count, uint32 metadata length,
 // float32 x,y,z per vertex, int32 a,b,c per triangle, metadata bytes; little-endian).
-using System.Buffers.Binary;
-using System.IO.Compression;
 using System.Runtime.InteropServices;
 
 namespace DentalBaseDotNet;
 
 /// <summary>The content of a native mesh: flat x,y,z vertices, flat 0-based triangle indices, the metadata blob.</summary>
-internal sealed record NativeMeshContent(float[] Vertices, int[] Triangles, byte[] Metadata)
-{
-    public int VertexCount => Vertices.Length / 3;
-
-    public Vec3 Vertex(int index) => new(Vertices[3 * index], Vertices[3 * index + 1], Vertices[3 * index + 2]);
-}
-
 internal static class NativeMesh
 {
     private const string DllName = "DentalBaseNative64.dll";
@@ -43,7 +34,6 @@ internal static class NativeMesh
     [DllImport(DllName)]
     private static extern RetVal Mesh_copy_data(IntPtr targetMesh, IntPtr sourceMesh);
 
-    private static ReadOnlySpan<byte> Header => "DBNM\u0001"u8;
 
     /// <summary>Null for a null handle or a failed call.</summary>
     public static int? VertexCount(IntPtr mesh) =>
@@ -69,7 +59,7 @@ internal static class NativeMesh
         return mesh;
     }
 
-    public static NativeMeshContent Read(IntPtr mesh)
+    public static MeshData Read(IntPtr mesh)
     {
         if (mesh == IntPtr.Zero)
             throw new ArgumentException("Null mesh", nameof(mesh));
@@ -77,42 +67,13 @@ internal static class NativeMesh
         RetVal result = MeshCompression_compress_mesh_lossless(mesh, memory);
         if (result != RetVal.RET_SUCCESS)
             throw new InvalidOperationException($"Cannot read the mesh ({result})");
-        byte[] data = memory.Copy(span => span.ToArray());
-        if (data.Length < 5 || !data.AsSpan(0, 5).SequenceEqual(Header))
-            throw new InvalidDataException("Not a DBNM mesh");
-        using var raw = new MemoryStream();
-        using (var z = new ZLibStream(new MemoryStream(data, 5, data.Length - 5), CompressionMode.Decompress))
-            z.CopyTo(raw);
-        ReadOnlySpan<byte> p = raw.GetBuffer().AsSpan(0, (int)raw.Length);
-        int nv = (int)BinaryPrimitives.ReadUInt32LittleEndian(p), nt = (int)BinaryPrimitives.ReadUInt32LittleEndian(p[4..]);
-        int nm = (int)BinaryPrimitives.ReadUInt32LittleEndian(p[8..]);
-        p = p[12..];
-        var vertices = new float[3 * nv];
-        for (int i = 0; i < vertices.Length; i++, p = p[4..])
-            vertices[i] = BinaryPrimitives.ReadSingleLittleEndian(p);
-        var triangles = new int[3 * nt];
-        for (int i = 0; i < triangles.Length; i++, p = p[4..])
-            triangles[i] = BinaryPrimitives.ReadInt32LittleEndian(p);
-        return new NativeMeshContent(vertices, triangles, p[..nm].ToArray());
+        return MeshCodec.Decode(memory.Copy(span => span.ToArray()));
     }
 
     /// <summary>Replaces the mesh's vertices, triangles and metadata in place; the handle stays the same.</summary>
-    public static void Write(IntPtr mesh, NativeMeshContent content)
+    public static void Write(IntPtr mesh, MeshData content)
     {
-        var raw = new byte[12 + 4 * content.Vertices.Length + 4 * content.Triangles.Length + content.Metadata.Length];
-        Span<byte> p = raw;
-        BinaryPrimitives.WriteUInt32LittleEndian(p, (uint)(content.Vertices.Length / 3));
-        BinaryPrimitives.WriteUInt32LittleEndian(p[4..], (uint)(content.Triangles.Length / 3));
-        BinaryPrimitives.WriteUInt32LittleEndian(p[8..], (uint)content.Metadata.Length);
-        p = p[12..];
-        foreach (float v in content.Vertices) { BinaryPrimitives.WriteSingleLittleEndian(p, v); p = p[4..]; }
-        foreach (int t in content.Triangles) { BinaryPrimitives.WriteInt32LittleEndian(p, t); p = p[4..]; }
-        content.Metadata.CopyTo(p);
-        using var output = new MemoryStream();
-        output.Write(Header);
-        using (var z = new ZLibStream(output, CompressionLevel.Fastest, leaveOpen: true))
-            z.Write(raw);
-        byte[] data = output.ToArray();
+        byte[] data = MeshCodec.Encode(content);
 
         RetVal result = MeshCompression_decompress_mesh(out IntPtr temporary, data, data.Length);
         try

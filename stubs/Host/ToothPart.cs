@@ -132,7 +132,7 @@ namespace DentalData
         {
             if (_mesh == IntPtr.Zero || Transformation.isIdentity)
                 return;
-            NativeMeshContent content = NativeMesh.Read(_mesh);
+            MeshData content = NativeMesh.Read(_mesh);
             var vertices = new float[content.Vertices.Length];
             for (int i = 0; i < content.VertexCount; i++)
             {
@@ -145,10 +145,10 @@ namespace DentalData
             Transformation = Matrix4.Identity;
         }
 
-        private NativeMeshContent ReadMesh() =>
-            _mesh == IntPtr.Zero ? new NativeMeshContent(Array.Empty<float>(), Array.Empty<int>(), Array.Empty<byte>()) : NativeMesh.Read(_mesh);
+        private MeshData ReadMesh() =>
+            _mesh == IntPtr.Zero ? new MeshData(Array.Empty<float>(), Array.Empty<int>(), Array.Empty<byte>()) : NativeMesh.Read(_mesh);
 
-        private Vec3[] WorldVertices(NativeMeshContent content)
+        private Vec3[] WorldVertices(MeshData content)
         {
             var points = new Vec3[content.VertexCount];
             for (int i = 0; i < points.Length; i++)
@@ -179,7 +179,7 @@ namespace DentalData
         /// </summary>
         public Vec3[] GetFeatureLabelCenters(FeatureLabel label, bool separateRegions)
         {
-            NativeMeshContent content = ReadMesh();
+            MeshData content = ReadMesh();
             List<List<Vec3>> regions = FeatureLabelRegions(content, label);
             if (!separateRegions && regions.Count > 0)
                 regions = new List<List<Vec3>> { regions.SelectMany(r => r).ToList() };
@@ -191,7 +191,7 @@ namespace DentalData
         /// <summary>The placed vertices of each labelled region, in stored order.</summary>
         internal List<List<Vec3>> GetFeatureLabelRegions(FeatureLabel label) => FeatureLabelRegions(ReadMesh(), label);
 
-        private List<List<Vec3>> FeatureLabelRegions(NativeMeshContent content, FeatureLabel label)
+        private List<List<Vec3>> FeatureLabelRegions(MeshData content, FeatureLabel label)
         {
             var regions = new List<List<Vec3>>();
             string value = MetadataValue(content, "FeatureLabel." + label);
@@ -218,10 +218,10 @@ namespace DentalData
         /// <summary>The value stored under a metadata key, or null.</summary>
         internal string GetMeshDataValue(string key) => MetadataValue(ReadMesh(), key);
 
-        private static string MetadataValue(NativeMeshContent content, string key) =>
+        private static string MetadataValue(MeshData content, string key) =>
             Metadata(content).TryGetValue(key, out string value) ? value : null;
 
-        private static Dictionary<string, string> Metadata(NativeMeshContent content)
+        private static Dictionary<string, string> Metadata(MeshData content)
         {
             var entries = new Dictionary<string, string>();
             foreach (string line in Encoding.UTF8.GetString(content.Metadata).Split('\n'))

@@ -1,13 +1,19 @@
-// Reader and writer of the compressed mesh format of the native mesh library stand-in (stubs/native/DentalBaseNative.c):
+// Stand-in for the CAD program's reader and writer of the compressed mesh format of its native mesh library (here the
+// stand-in stubs/native/DentalBaseNative.c), used by the host stand-in and the backend stand-in alike:
 // "DBNM", version byte 1, then a zlib stream of uint32 vertexCount, uint32 triangleCount, uint32 metadataLength,
 // float32[3*v], int32[3*t], metadata bytes (all little-endian).
 using System.Buffers.Binary;
 using System.IO.Compression;
 
-namespace Backend;
+namespace DentalBaseDotNet;
 
 /// <summary>Vertices are flat x,y,z; triangles are flat 0-based vertex indices, three per triangle.</summary>
-public record MeshData(float[] Vertices, int[] Triangles, byte[] Metadata);
+public record MeshData(float[] Vertices, int[] Triangles, byte[] Metadata)
+{
+    public int VertexCount => Vertices.Length / 3;
+
+    public Vec3 Vertex(int index) => new(Vertices[3 * index], Vertices[3 * index + 1], Vertices[3 * index + 2]);
+}
 
 public static class MeshCodec
 {
