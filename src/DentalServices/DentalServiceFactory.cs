@@ -60,6 +60,8 @@ public class DentalServiceFactory : DentalServiceFactoryBase, IDentalServiceOwne
 
     public override ICrownGenerationService CreateCrownGenerationService() => RemoteCrownGenerationServiceV2.ForInvoker(Invoker, this);
 
+    public override ISmileVidService CreateSmileVidService() => RemoteSmileVidService.ForInvoker(Invoker, this);
+
     /// <summary> The mesh cache client on the same channel (the remote services make their own for their calls). </summary>
     internal RemoteMeshService CreateMeshService() => RemoteMeshService.ForInvoker(Invoker());
 

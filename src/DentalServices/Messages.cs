@@ -10,4 +10,11 @@ public static partial class Messages
 
     /// <summary> The scan metadata of a request that sends its scans by key only and says nothing more about them. </summary>
     public static IScanMetadata ScanMetadata() => null;
+
+    /// <summary> The scan metadata of jaws sent for the align-MIDAS segmentation: scans as the host processed them. </summary>
+    public static IScanMetadata AlignMidasSegmentationMetadata() => new AlignMidasScanMetadata();
+
+    sealed class AlignMidasScanMetadata : IScanMetadata
+    {
+    }
 }

@@ -13,6 +13,9 @@ public static class OperationIds
     public static readonly OperationId ModelRepoPullParametersCtToMeshAlignment = new("model-repo.pull-parameters-ct-to-mesh-alignment");
     public static readonly OperationId MultiToothSegmentationPerformAutoDetection = new("multi-tooth-segmentation.perform-auto-detection");
     public static readonly OperationId SmileVidGenerateVideo = new("smile-vid.generate-video");
+    public static readonly OperationId SmileVidGetCaseStatus = new("smile-vid.get-case-status");
+    public static readonly OperationId SmileVidGetCompletedOperationSteps = new("smile-vid.get-completed-operation-steps");
+    public static readonly OperationId SmileVidGetJobStatus = new("smile-vid.get-job-status");
     public static readonly OperationId SmileVidGetPatientId = new("smile-vid.get-patient-id");
     public static readonly OperationId SmileVidPullBite = new("smile-vid.pull-bite");
     public static readonly OperationId SmileVidPullSegmentedBite = new("smile-vid.pull-segmented-bite");
@@ -21,6 +24,7 @@ public static class OperationIds
     public static readonly OperationId SmileVidPushInitialBite = new("smile-vid.push-initial-bite");
     public static readonly OperationId SmileVidPushRestoratives = new("smile-vid.push-restoratives");
     public static readonly OperationId SmileVidUploadVideo = new("smile-vid.upload-video");
+    public static readonly OperationId SmileVidValidateVideo = new("smile-vid.validate-video");
     public static readonly OperationId SolverenMidasExecuteSegmentation = new("midas.execute-segmentation");
     public static readonly OperationId SolverenOrthoFindPatient = new("ortho.find-patient");
     public static readonly OperationId SolverenOrthoGetCompletedOperationSteps = new("ortho.get-completed-operation-steps");

@@ -32,6 +32,8 @@ public static class BackendHost
         app.MapGrpcService<MultiToothSegmentationBackend>();
         app.MapGrpcService<CrownGenerationBackend>();
         app.MapGrpcService<OrthoBackend>();
+        app.MapGrpcService<SmileVidBackend>();
+        SmileVidBackend.Map(app);
         return app;
     }
 }

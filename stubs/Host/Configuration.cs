@@ -111,3 +111,12 @@ namespace welnodor.Maintenance
         public static void StatisticsLogUsageWithCount(string key, long count) => Statistics.AddOrUpdate(key, count, (_, old) => old + count);
     }
 }
+
+namespace DentalData.SmileDesign.Helpers
+{
+    /// <summary> The SmileVid usage counters: one usage statistic per step and place, "SmileVid_{place}_{step}". </summary>
+    public static class SmileVidStatisticsUtil
+    {
+        public static void StatisticLogsUsage(string step, string place) => welnodor.Maintenance.SolverenAppInfo.StatisticsLogUsage($"SmileVid_{place}_{step}");
+    }
+}

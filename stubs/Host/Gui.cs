@@ -79,14 +79,41 @@ namespace DentalGUIHelper
         }
     }
 
+    /// <summary> One choice of a <see cref="MultiMessageBox"/>. </summary>
+    public record MultiMessageBoxItemData(string Title, string Text, System.Windows.Media.ImageSource Icon);
+
+    /// <summary>
+    /// A message box with a list of choices: it is recorded in <see cref="Shown"/> and answered with the next of
+    /// <see cref="Answers"/> (the index of a choice) that the caller of the stand-in queued, else with the first choice (0).
+    /// </summary>
+    public static class MultiMessageBox
+    {
+        public record Box(string Title, string Text, IReadOnlyList<MultiMessageBoxItemData> Options, System.Windows.MessageBoxImage Icon);
+
+        public static System.Collections.Concurrent.ConcurrentQueue<Box> Shown { get; } = new();
+        public static System.Collections.Concurrent.ConcurrentQueue<int> Answers { get; } = new();
+
+        public static int Show(string title, string text, List<MultiMessageBoxItemData> options, System.Windows.MessageBoxImage icon = System.Windows.MessageBoxImage.None)
+        {
+            Shown.Enqueue(new Box(title, text, options.ToArray(), icon));
+            System.Diagnostics.Trace.WriteLine($"[{icon}] {title}: {text} ({string.Join(" | ", options.Select(o => o.Title))})", "MultiMessageBox");
+            return Answers.TryDequeue(out var answer) ? answer : 0;
+        }
+    }
+
     public static class SolverenNotification
     {
         public record Notification(string Message, string Title, string IconKeyword, bool ForceShow, IReadOnlyList<DentalServices.SolverenNotificationAction> Actions, string QrCodeString);
 
         public static System.Collections.Concurrent.ConcurrentQueue<Notification> Shown { get; } = new();
 
-        public static void Show(string message, string title, System.Windows.MessageBoxImage icon, bool forceShow = false)
-            => Show(message, title, MessageBoxImageToIconKeyword(icon), forceShow, [], null);
+        /// <summary> With <paramref name="loggingEnabled"/> the notification also goes to the session log. </summary>
+        public static void Show(string message, string title, System.Windows.MessageBoxImage icon, bool forceShow = false, bool loggingEnabled = false)
+        {
+            if (loggingEnabled)
+                DentalConfig.ErrorReporting.AddSessionEvent($"SolverenNotification(Title=\"{title}\", Message=\"{message}\")");
+            Show(message, title, MessageBoxImageToIconKeyword(icon), forceShow, [], null);
+        }
 
         public static void Show(string message, string title, string iconKeyword, bool forceShow, List<DentalServices.SolverenNotificationAction> actions, string qrCodeString)
         {

@@ -24,7 +24,8 @@ namespace DentalData
         OrthoCurveAdjustOnly,
         Jaw_SmileVidInitialScan,
         TeethOrganized_SmileVidInitialScan,
-        enumToothPart_InternalGlassMask
+        enumToothPart_InternalGlassMask,
+        Gingiva
     }
 
     public static class ToothPartTypeCollection
@@ -155,6 +156,12 @@ namespace DentalData
                 points[i] = Transformation.transformPoint(content.Vertex(i));
             return points;
         }
+
+        /// <summary>The placed (world) positions of the mesh vertices.</summary>
+        public IReadOnlyList<Vec3> GetPlacedVertices() => WorldVertices(ReadMesh());
+
+        /// <summary>The mesh triangles as 0-based vertex indices, three per triangle.</summary>
+        public IReadOnlyList<int> GetTriangleIndices() => ReadMesh().Triangles;
 
         /// <summary>The centre of the axis-aligned box around the placed vertices; zero for an empty mesh.</summary>
         public Vec3 GetCenter() => OBox3.FromPoints(WorldVertices(ReadMesh()), new Vec3(0, 0, 1), new Vec3(1, 0, 0)).Center;

@@ -29,4 +29,18 @@ static class TestJaws
         return new ToothPartMesh(file, null);
     }
 
+    /// <summary> One box of <see cref="Jaw"/> (4 x 4 x 6) around the centre. </summary>
+    public static ToothPartMesh Box(Vec3 c) => Obj(string.Concat(Enumerable.Range(0, 8).Select(corner =>
+            FormattableString.Invariant($"v {c.x + ((corner & 1) * 4 - 2)} {c.y + ((corner & 2) * 2 - 2)} {c.z + ((corner & 4) * 1.5 - 3)}\n")))
+        + "f 1 3 4 2\nf 5 6 8 7\nf 1 2 6 5\nf 3 7 8 4\nf 1 5 7 3\nf 2 4 8 6\n");
+
+    /// <summary> A square of two triangles at the height z, under the whole arch. </summary>
+    public static ToothPartMesh Plane(double z) => Obj(FormattableString.Invariant($"v -40 -10 {z}\nv 40 -10 {z}\nv 40 40 {z}\nv -40 40 {z}\nf 1 2 3\nf 1 3 4\n"));
+
+    static ToothPartMesh Obj(string text)
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "mesh.obj");
+        File.WriteAllText(file, text);
+        return new ToothPartMesh(file, null);
+    }
 }

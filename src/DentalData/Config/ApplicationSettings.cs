@@ -107,4 +107,34 @@ public static class ApplicationSettings
 
     /// <summary> Show the crown feedback calls with their tooth numbers in the service status monitor. </summary>
     public static bool CloudBackendCrownGenerationReportAcceptedCrownShown { get; set; }
+
+    /// <summary> Give each case a new random backend patient id instead of one derived from the project. </summary>
+    public static bool UseRandomPatientId { get; set; }
+
+    /// <summary> Prefix of the backend patient ids this program derives ("prefix:..."). </summary>
+    public static string SolverenOrthoPatientIdForSolverenOrthoBackendPrefix { get; set; } = "local";
+
+    /// <summary> A fixed backend patient id for every case (debugging); null derives one per case. </summary>
+    public static string SolverenOrthoPatientIdForSolverenOrthoBackend { get; set; }
+
+    /// <summary> Derive the backend patient id from the project name alone, where there is one. </summary>
+    public static bool SolverenOrthoPatientIdForSolverenOrthoBackendUseProjectNameOnlyAsDefault { get; set; }
+
+    /// <summary> Import the backend's segmented teeth in low resolution (alone) into the jaw. </summary>
+    public static bool SolverenOrthoShowLowResMidasSegmentation { get; set; }
+
+    /// <summary> Import the backend's segmented teeth in high resolution into the jaw; with neither setting nothing is imported. </summary>
+    public static bool SolverenOrthoShowHighResMidasSegmentation { get; set; } = true;
+
+    /// <summary> Debug: draw the axes of imported segmented teeth. </summary>
+    public static bool SolverenOrthoVisualizeToothAxes { get; set; }
+
+    /// <summary> Seconds a SmileVid upload waits for a running segmentation. </summary>
+    public static int SmileVideoGeneratorWaitTimeSecondsMax { get; set; } = 60;
+
+    /// <summary> Offer to solve tooth-number mismatches between the jaw and the segmentation before a SmileVid upload. </summary>
+    public static bool SmileVideoAutomaticToothNumberMismatchResolveEnabled { get; set; } = true;
+
+    /// <summary> Leave out restoratives whose tooth the segmentation does not have. </summary>
+    public static bool SmileVideoIgnoreRestorativesWithoutTeeth { get; set; } = true;
 }

@@ -43,7 +43,7 @@ namespace DentalServices.Application
             AuthenticationContext authContext, CancellationToken cancelToken, ServiceRequestReason requestReason)
         {
             var result = await DentalService.Invoke(factory => factory.CreateSmileVidService(),
-                service => service.PullBite(patientId, operationStep),
+                service => service.PullBite(patientId, operationStep, false),
                 OperationIds.SmileVidPullBite.Value, requestReason, authContext, cancelToken);
 
             return result;
@@ -53,7 +53,7 @@ namespace DentalServices.Application
             AuthenticationContext authContext, CancellationToken cancelToken, ServiceRequestReason requestReason)
         {
             var result = await DentalService.Invoke(factory => factory.CreateSmileVidService(),
-                service => service.PullSegmentedBite(patientId, toothShape: toothShape),
+                service => service.PullSegmentedBite(patientId, false, toothShape: toothShape),
                 OperationIds.SmileVidPullSegmentedBite.Value, requestReason, authContext, cancelToken);
 
             return result;

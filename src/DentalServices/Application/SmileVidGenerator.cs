@@ -942,7 +942,7 @@ public sealed class SmileVidGenerator
 
         #endregion //ToothMismatch
 
-        var restorativeUploadResult = OrthoErrorCode.NotFound;
+        var restorativeUploadResult = OrthoErrorCode.UploadError;
         // The restorative upload happens only from SegmentationDone. Any other state here ends in
         // the FailedDueToWrongState return.
         if (CurrentState == State.SegmentationDone)
@@ -954,7 +954,7 @@ public sealed class SmileVidGenerator
             CurrentState = State.SmileVidRunning;
             try
             {
-                var result = await _smileVidModel!.UploadRestoratives(uploadData, null, biteStep, authContext,
+                var result = await _smileVidModel!.UploadRestoratives(uploadData, null, biteStep ?? OperationStep.Fipos, authContext,
                     cancellationToken, requestReason);
                 if (result != OrthoErrorCode.Ok)
                 {

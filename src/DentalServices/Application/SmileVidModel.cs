@@ -55,7 +55,7 @@ namespace DentalServices.Application
             {
                 // _patientId is replaced only on success, and the later calls in this class send
                 // it.
-                _patientId = await _backendConnector.PushInitialBite(ToothPartMesh.FromToothPart(upperJawWithGingivaFromLocalSession), ToothPartMesh.FromToothPart(lowerJawWithGingivaFromLocalSession), _initialPatientId, authContext, cancelToken, requestReason);
+                _patientId = await _backendConnector.PushInitialBite(ToothPartMesh.FromToothPart(lowerJawWithGingivaFromLocalSession), ToothPartMesh.FromToothPart(upperJawWithGingivaFromLocalSession), _initialPatientId, authContext, cancelToken, requestReason);
                 
             }
             catch (OperationCanceledException)
@@ -516,7 +516,7 @@ namespace DentalServices.Application
                 if (throwExceptionsInsteadOfShowingNotifications)
                     throw;
 
-                ErrorReporting.AddSessionEventForDentalCADRPCCancellation(nameof(OrthoFiposModel), nameof(OrthoFiposModel) + "." + nameof(ChangeToothNumbers) + "." + "CallSolverenOrthoService" + nameof(_backendConnector.ChangeToothNumber), null, requestReason.Reason);
+                ErrorReporting.AddSessionEventForDentalCADRPCCancellation(nameof(SmileVidModel), nameof(SmileVidModel) + "." + nameof(ChangeToothNumbers) + "." + "CallSolverenOrthoService" + nameof(_backendConnector.ChangeToothNumber), null, requestReason.Reason);
                 return OrthoErrorCode.OperationCanceled;
             }
             catch (Exception ex)
@@ -526,7 +526,7 @@ namespace DentalServices.Application
 
                 SolverenNotificationWithRelationToOnlinePortals.Show(ConfigBase.Translation["DentalServices.OrthoFiposModel.Notification.ChangingToothNumbersFailed"],
                     ConfigBase.Translation["DentalServices.OrthoFiposModel.Notification.ChangingToothNumbersFailed.Title"], MessageBoxImage.None, forceShow: true, reason: "ChangingToothNumbersFailed", ex);
-                ErrorReporting.AddSessionEventForDentalCADRPC(ex.Message, nameof(OrthoFiposModel), nameof(ChangeToothNumbers), false, requestReason: requestReason.Reason);
+                ErrorReporting.AddSessionEventForDentalCADRPC(ex.Message, nameof(SmileVidModel), nameof(ChangeToothNumbers), false, requestReason: requestReason.Reason);
                 return OrthoErrorCode.DownloadError;
             }
 
@@ -575,7 +575,7 @@ namespace DentalServices.Application
 
             try
             {
-                var uploadResult = await _backendConnector.UploadVideo(PatientId.Create(patientId), inputStream, videoContentType: videoContentType, authContext: authContext, cancelToken: cancelToken, requestReason: requestReason);
+                var uploadResult = await _backendConnector.UploadVideo(PatientId.Create(patientId), inputStream, null, null, null, videoContentType, authContext: authContext, cancelToken: cancelToken, requestReason: requestReason);
                 videoId = uploadResult?.VideoId;
 
                 // The token is checked only after the call returns, and the exception thrown here
