@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: POST /available-operations, the operations a scene allows.
 using DentalData;
 using DentalServices;
 using static DentalServices.OperationProbe;

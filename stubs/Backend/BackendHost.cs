@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: builds the program, its two listeners and its services.
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 
 namespace Backend;

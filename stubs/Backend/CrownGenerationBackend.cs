@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: crown generation v2, crowns cut from the pushed scan (no learned model).
 using System.Collections.Concurrent;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;

@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: image feature detection by the detector stand-in's pixel rule.
 using System.Collections.Concurrent;
 using System.Drawing;
 using System.Security.Cryptography;

@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: the legal-documents endpoint.
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;

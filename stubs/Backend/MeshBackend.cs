@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: the mesh cache service.
 using Google.Protobuf;
 using Grpc.Core;
 using Solveren.Rpc;

@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: the in-memory mesh store the services share.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using Grpc.Core;

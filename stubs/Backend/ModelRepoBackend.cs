@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: the model repository, zip blobs from a folder.
 using Grpc.Core;
 using Google.Protobuf;
 using Solveren.Rpc.Modelrepo.V1;

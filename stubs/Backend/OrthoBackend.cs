@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: ortho planning with a plain levelling plan (no planning engine).
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using Solveren.Rpc;

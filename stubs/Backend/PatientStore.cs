@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: the in-memory patients and bite operations of ortho and SmileVid.
 using System.Collections.Concurrent;
 using Google.Protobuf;
 using Grpc.Core;

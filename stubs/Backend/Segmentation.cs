@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: the plain geometric segmentation rule (no learned model).
 using System.Numerics;
 
 namespace Backend;

@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: MIDAS, align-MIDAS and multi-tooth segmentation by the segmentation rule.
 using System.Numerics;
 using System.Text.Json;
 using Google.Protobuf;

@@ -1,3 +1,4 @@
+// Part of the cloud-backend stand-in: SmileVid, videos kept in memory (nothing is rendered).
 using System.Collections.Concurrent;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
