@@ -1,6 +1,5 @@
 using DentalData.Config;
 using DentalServices.Remote;
-using Exocad.WebPortalClient;
 using welnodor.Maintenance;
 
 namespace DentalServices.Tests;

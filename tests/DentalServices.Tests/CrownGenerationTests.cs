@@ -4,7 +4,6 @@ using DentalBaseDotNet;
 using DentalData;
 using DentalData.Config;
 using DentalServices.Remote;
-using Exocad.WebPortalClient;
 using Solveren.Rpc.Ai.Crowngeneration.Common;
 using Solveren.Rpc.Ai.Crowngeneration.V2;
 using CrownGenerationStep = DentalServices.CrownGenerationStep;

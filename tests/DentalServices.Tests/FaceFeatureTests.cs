@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using DentalConfig;
 using DentalData.Config;
-using Exocad.WebPortalClient;
 using Grpc.Core;
 using ImageFeatureDetectionDotNet.SmileDesign;
 

@@ -1,5 +1,4 @@
 using DentalData.Config;
-using Exocad.WebPortalClient;
 using Grpc.Core;
 using Solveren.Rpc;
 

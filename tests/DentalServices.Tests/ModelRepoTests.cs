@@ -2,7 +2,6 @@ using System.IO.Compression;
 using Backend;
 using DentalData.Config;
 using DentalServices.Remote;
-using Exocad.WebPortalClient;
 using Grpc.Core;
 
 namespace DentalServices.Tests;

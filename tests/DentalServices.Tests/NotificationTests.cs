@@ -3,7 +3,6 @@ using DentalConfig;
 using DentalConfig.Exceptions;
 using DentalData.Config;
 using DentalGUIHelper;
-using Exocad.WebPortalClient;
 using Grpc.Core;
 
 namespace DentalServices.Tests;

@@ -1,5 +1,4 @@
 using DentalData.Config;
-using Exocad.WebPortalClient;
 using Exocad.WebPortalClient.Models;
 using static DentalServices.OperationProbe;
 

@@ -2,7 +2,6 @@ using System.Web;
 using DentalData;
 using DentalGUIHelper;
 using DentalServices.Application;
-using Exocad.WebPortalClient;
 
 namespace DentalServices.Tests;
 

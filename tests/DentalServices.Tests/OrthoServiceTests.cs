@@ -1,6 +1,5 @@
 using DentalData;
 using DentalData.Config;
-using Exocad.WebPortalClient;
 using Grpc.Core;
 using Solveren.Rpc.Exoortho.V1;
 using Solveren.Rpc.Restoplan;

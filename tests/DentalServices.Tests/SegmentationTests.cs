@@ -3,7 +3,6 @@ using DentalBaseDotNet;
 using DentalConfig;
 using DentalData.Config;
 using DentalData.Midas;
-using Exocad.WebPortalClient;
 using Solveren.Rpc.Ai.Alignmidassegmentation.V1;
 using Solveren.Rpc.Ai.Midassegmentation.V1;
 

@@ -1,6 +1,5 @@
 using DentalData.Config;
 using DentalServices.Remote;
-using Exocad.WebPortalClient;
 using Status = DentalServices.ServiceMethodStatusMonitorViewModel.Status;
 
 namespace DentalServices.Tests;

@@ -4,7 +4,6 @@ using DentalData.Config;
 using DentalGUIHelper;
 using DentalServices.Application;
 using DentalServices.Data;
-using Exocad.WebPortalClient;
 using Solveren.Rpc.Restoplan;
 using Solveren.Rpc.Smilevid.V1;
 
