@@ -33,6 +33,8 @@ public static class DentalService
         var useCaseId = authContext?.UseCaseId ?? Guid.NewGuid().ToString();
         var invocationId = new InvocationId(operationName, useCaseId);
         using var cancelSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+        // The monitor subscribes to the event when it is first used, so it is fetched before the event is raised.
+        var monitor = ServiceMethodStatusMonitorViewModel.Instance;
         DentalServiceFactory.OnServiceMethodCalled(new(invocationId, operationName, null, cancelSource));
         try
         {
@@ -49,12 +51,12 @@ public static class DentalService
                         : null);
             }
             var result = await call(service);
-            ServiceMethodStatusMonitorViewModel.Instance.UpdateStatus(invocationId, ServiceMethodStatusMonitorViewModel.Status.Success);
+            monitor.UpdateStatus(invocationId, ServiceMethodStatusMonitorViewModel.Status.Success);
             return result;
         }
         catch (Exception ex)
         {
-            ServiceMethodStatusMonitorViewModel.Instance.UpdateStatus(invocationId, IsOperationCancelledExceptionOrSimilarCause(ex)
+            monitor.UpdateStatus(invocationId, IsOperationCancelledExceptionOrSimilarCause(ex)
                 ? ServiceMethodStatusMonitorViewModel.Status.Canceled
                 : ServiceMethodStatusMonitorViewModel.Status.Error);
             var translated = Translate(ex, operationId, cancelSource.Token);

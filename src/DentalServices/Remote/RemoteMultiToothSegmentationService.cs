@@ -57,6 +57,6 @@ internal class RemoteMultiToothSegmentationService : RemoteDentalService, IMulti
 
         var response = await _client.PerformAutoDetectionAsync(request, authHeaders.GenerateMetadata(), Util.RpcDeadline(), cancellationToken);
         ErrorReporting.AddSessionEventForDentalCADRPC($"Finished(Found={response.ToothLocations.Count})", useCaseId: CurrentUseCaseId, requestReason: requestReason?.ToSessionEventString());
-        return response.ToothLocations.ToDictionary(location => location.ToothId.Fdi, location => new Vec3(location.Location.X, location.Location.Y, location.Location.Z));
+        return response.ToothLocations.ToDictionary(location => location.ToothId.Fdi, location => Util.ToVec3(location.Location));
     }
 }

@@ -49,12 +49,10 @@ internal partial class RemoteSmilePhotoService
             throw new GenerateLineAroundToothFailedException($"The tooth part meets the gingiva on {(labial.Count + lingual.Count == 0 ? "neither side" : "one side only")}", toothPart, tooth);
 
         var lat = new LineAroundTooth();
-        lat.Labial.AddRange(labial.Select(ToRpc));
-        lat.Lingual.AddRange(lingual.Select(ToRpc));
+        lat.Labial.AddRange(labial.Select(p => Util.ConvertVec3(p)));
+        lat.Lingual.AddRange(lingual.Select(p => Util.ConvertVec3(p)));
         return lat;
     }
-
-    static Solveren.Rpc.Vec3 ToRpc(Vec3 v) => new() { X = (float)v.x, Y = (float)v.y, Z = (float)v.z };
 
     /// <summary> The distance of a point from a triangle: from its plane where the point lies over it, else from its nearest edge. </summary>
     static double DistanceToTriangle(Vec3 p, Vec3 a, Vec3 b, Vec3 c)

@@ -33,5 +33,6 @@ internal static partial class Util
         return new SegmentedJawPair(await ConvertJaw(jawPair.Upper, "Upper"), await ConvertJaw(jawPair.Lower, "Lower"));
     }
 
-    static Vec3 ToVec3(Solveren.Rpc.Vec3 v) => v == null ? Vec3.Zero : new Vec3(v.X, v.Y, v.Z);
+    /// <summary> The host's vector for a protocol vector; zero for none. </summary>
+    public static Vec3 ToVec3(Solveren.Rpc.Vec3 v) => v == null ? Vec3.Zero : new Vec3(v.X, v.Y, v.Z);
 }
