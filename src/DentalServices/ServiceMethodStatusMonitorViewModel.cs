@@ -43,12 +43,12 @@ public class ServiceMethodStatusMonitorViewModel
     {
         lock (_lock)
         {
-            var existing = Find(invocationId);
-            if (existing != null)
-                Services.Remove(existing);
+            var index = Services.IndexOf(Find(invocationId));
+            if (index >= 0)
+                Services.RemoveAt(index);
             _cancelSources[invocationId] = cancelSource;
             if (invocationTag is not InvocationTag.HiddenService)
-                Services.Add(new ServiceMethodStatusViewModel(invocationId, operationName, invocationTag, cancelSource, status));
+                Services.Insert(index >= 0 ? index : Services.Count, new ServiceMethodStatusViewModel(invocationId, operationName, invocationTag, cancelSource, status));
         }
     }
 

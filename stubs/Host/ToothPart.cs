@@ -37,8 +37,7 @@ namespace DentalData
             ToothPartType.SegmentedAutomatic,
             ToothPartType.SegmentedCrown,
             ToothPartType.DigitalFullSegmented,
-            ToothPartType.DigitalFullSegmentedModified,
-            ToothPartType.TeethOrganized_SmileVidInitialScan
+            ToothPartType.DigitalFullSegmentedModified
         };
 
         /// <summary>The segmented types plus the tooth of an ortho plan.</summary>

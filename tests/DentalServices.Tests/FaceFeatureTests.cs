@@ -16,8 +16,6 @@ public class FaceFeatureTests
     {
         ApplicationSettings.CloudBackendAddress = backend.GrpcAddress;
         WebPortalService.Current.SignIn("tester");
-        ApplicationSettings.SmileDesignDetectionModelFileNameFullPath = Path.Combine(_folder, "face.model");
-        File.WriteAllBytes(ApplicationSettings.SmileDesignDetectionModelFileNameFullPath, [1]);
     }
 
     /// <summary> A white PNG file with black eyes and mouth, moved by (d, d), read back. The boxes lie on the 16-pixel grid, so JPEG keeps their edges. </summary>
@@ -66,7 +64,9 @@ public class FaceFeatureTests
         Assert.Equal(StatusCode.InvalidArgument, (await Assert.ThrowsAsync<RpcException>(() => service.DetectLeftEye(blank, default, "test"))).StatusCode);
         await Assert.ThrowsAsync<ImageFeatureException>(() => service.ComputeAlignmentMatrix(blank, smile, default, "test"));
 
-        File.Delete(ApplicationSettings.SmileDesignDetectionModelFileNameFullPath);
+        var shippedModel = ApplicationSettings.SmileDesignDetectionModelFileNameFullPath;
+        ApplicationSettings.SmileDesignDetectionModelFileNameFullPath = Path.Combine(_folder, "missing.model");
         await Assert.ThrowsAsync<FileNotFoundException>(() => new DentalServiceFactory().CreateImageFeatureDetectionService());
+        ApplicationSettings.SmileDesignDetectionModelFileNameFullPath = shippedModel;
     }
 }

@@ -29,7 +29,7 @@ public class ServiceStatusMonitorTests
         var first = Monitor.Services[0];
         Assert.True(first.CancelCommand.CanExecute(null));
         updater.UpdateDummySuccessServiceCommand.Execute(first);
-        Assert.Equal(Status.Success, Monitor.Services.Single(s => s.InvocationId.Equals(first.InvocationId)).Status);
+        Assert.Equal((first.InvocationId, Status.Success), (Monitor.Services[0].InvocationId, Monitor.Services[0].Status));
 
         updater.ClearDummyServicesCommand.Execute(null);
         Assert.Empty(Monitor.Services);

@@ -80,18 +80,22 @@ public class SmileVidTests
     [Fact]
     public async Task UploadSmileVidSolvesAToothNumberMismatchAndPushesTheRestoratives()
     {
-        // The jaw has the two upper right teeth the wrong way round; 23 has no segmented tooth.
-        var (jaw, patientId) = Configure((12, -1, 1), (11, -1, 2), (21, 1, 1), (22, 1, 2), (23, 1, 3), (31, 1, 1), (41, -1, 1));
-        var restorative = ToothOf(jaw, 21)[ToothPartType.SegmentedAutomatic];
+        // The jaw skips 22 on the upper left (the segmentation's 22 is the jaw's 23); 24 has no segmented tooth.
+        var (jaw, patientId) = Configure((11, -1, 1), (12, -1, 2), (21, 1, 1), (23, 1, 2), (24, 1, 3), (31, 1, 1), (41, -1, 1));
+        var restorative = ToothOf(jaw, 23)[ToothPartType.SegmentedAutomatic];
         var gingiva = Part(ToothPartType.Gingiva, TestJaws.Plane(0));
+        var segmented = new TaskCompletionSource<SmileVidGenerator.CallbackState>();
+        Generator.BeginSegmentation((_, state) => segmented.SetResult(state), new AsyncOperationWatchDog(), null, CancellationToken.None, Reason);
+        Assert.Equal(SmileVidGenerator.CallbackState.Success, await segmented.Task);
 
         Assert.True(await Upload(jaw, new SmileVidRestorativesUploadData { UpperGingiva = gingiva, Restoratives = { restorative } }));
 
         Assert.Equal(SmileVidGenerator.State.SmileVidDone, Generator.CurrentState);
         Assert.Equal(3, MultiMessageBox.Shown.Last().Options.Count);
-        var renumbered = ToothOf(jaw, 11).Parts.Last(p => p.PartType == ToothPartType.TeethOrganized_SmileVidInitialScan);
-        Assert.Equal(TestJaws.Centre(-1, 2).x, renumbered.GetCenter().x, 3);
+        var renumbered = ToothOf(jaw, 23).Parts.Last(p => p.PartType == ToothPartType.TeethOrganized_SmileVidInitialScan);
+        Assert.Equal(TestJaws.Centre(1, 2).x, renumbered.GetCenter().x, 3);
         Assert.Contains(OperationStep.Restoratives, (await CaseStatusOf(patientId)).CompletedOperationSteps);
+        Assert.True(await Upload(jaw, new SmileVidRestorativesUploadData { UpperGingiva = gingiva, Restoratives = { restorative } }));
     }
 
     [Fact]
@@ -102,7 +106,7 @@ public class SmileVidTests
         Assert.False(await Upload(jaw, new SmileVidRestorativesUploadData()));
         Assert.Equal(SmileVidGenerator.State.SmileVidAborted, Generator.CurrentState);
 
-        (jaw, patientId) = Configure();
+        (jaw, patientId) = Configure((11, -1, 1), (12, -1, 2), (21, 1, 1), (22, 1, 2), (31, 1, 1), (41, -1, 1));
         var restorative = Part(ToothPartType.DigitalFull, TestJaws.Box(Lower(TestJaws.Centre(1, 1))));
         ToothOf(jaw, 31).AddPart(restorative);
         Assert.False(await Upload(jaw, new SmileVidRestorativesUploadData { LowerGingiva = Part(ToothPartType.Gingiva, TestJaws.Plane(0)), Restoratives = { restorative } }));

@@ -56,6 +56,9 @@ public class ToothMismatchSolverTests
 
         solver.UpdateToothNumberMismatches(Midas([14, 15, 16, 17], [31, 32, 41]));
         Assert.Equal("15 deleted, 16 deleted, 17 deleted", Text(solver.GenerateDeleteSuggestions()));
+
+        var unsolvable = new ToothNumberBasedSolver(CadJaw(ToothPartType.SegmentedAutomatic, 16), Midas([15], []), ToothPartType.SegmentedAutomatic);
+        Assert.False(unsolvable.TryResolveToothNumberMismatches(out _));
     }
 
     [Fact]

@@ -943,9 +943,9 @@ public sealed class SmileVidGenerator
         #endregion //ToothMismatch
 
         var restorativeUploadResult = OrthoErrorCode.UploadError;
-        // The restorative upload happens only from SegmentationDone. Any other state here ends in
-        // the FailedDueToWrongState return.
-        if (CurrentState == State.SegmentationDone)
+        // The restorative upload happens from SegmentationDone, or from the SmileVidRunning that
+        // this call took in the lock above. Any other state here ends in the FailedDueToWrongState return.
+        if (CurrentState == State.SegmentationDone || (CurrentState == State.SmileVidRunning && stateBeforeSegmentation == State.SmileVidRunning))
         {
             ErrorReporting.AddSessionEventForDentalCADRPC(
                 $"{nameof(SmileVidGenerator)}.{nameof(UploadSmileVid)}.UploadRestorativesForSmileVid(PatientIdForBackend=\"{PatientIdForBackend}\", CurrentState={CurrentState})", requestReason: requestReason?.ToSessionEventString());

@@ -115,9 +115,7 @@ public class ToothNumberBasedSolver : IToothMismatchResolutionService
         var chainInstructions = GenerateChainSuggestions();
         switchSuggestions.AddRange(chainInstructions);
 
-        CheckIfMismatchesAreResolved(switchSuggestions);
-
-        return true;
+        return CheckIfMismatchesAreResolved(switchSuggestions);
     }
 
     /// <summary>
