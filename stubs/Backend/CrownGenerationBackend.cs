@@ -12,9 +12,9 @@ namespace Backend;
 /// Crown generation, version 2, as a plain computation on the pushed scans (no learned model): a requested tooth's crown
 /// is the part of its jaw's scan (quadrants 1, 2: upper jaw; 3, 4: lower jaw) that lies in the tooth's slot, where the
 /// jaw's extent along x is cut into 16 equal slots holding the teeth from 18 (48) at the smallest x to 28 (38) at the
-/// largest. Its margin line is the border of that part, ordered around its centre. A tooth whose slot holds no triangle
-/// gets an error result. Jobs are computed when they are created and kept in memory with their case labels;
-/// feedback is kept as sent.
+/// largest. Its margin line is the border of that part, ordered around its centre (empty for closed parts). A tooth
+/// whose slot holds no triangle gets an error result. Jobs are computed when they are created and kept in memory with
+/// their case labels; feedback is kept as sent.
 /// </summary>
 public class CrownGenerationBackend : CrownGenerationService.CrownGenerationServiceBase
 {
@@ -178,6 +178,8 @@ public class CrownGenerationBackend : CrownGenerationService.CrownGenerationServ
             }
         var border = edges.Where(e => e.Value == 1).SelectMany(e => new[] { e.Key.Item1, e.Key.Item2 }).Distinct()
             .Select(v => new Vec3 { X = mesh.Vertices[3 * v], Y = mesh.Vertices[3 * v + 1], Z = mesh.Vertices[3 * v + 2] }).ToList();
+        if (border.Count == 0)
+            return border;
         float cx = border.Average(p => p.X), cy = border.Average(p => p.Y);
         return border.OrderBy(p => Math.Atan2(p.Y - cy, p.X - cx));
     }

@@ -10,7 +10,7 @@ namespace Backend;
 
 /// <summary>
 /// The ortho planning service: the shared bite operations of <see cref="PatientStore"/>, and a plain FIPOS plan that
-/// levels each jaw's teeth to their mean height, with the interdental distances between neighbours. A completed
+/// levels each jaw's teeth to their mean height (the non-movable teeth stay), with the interdental distances between neighbours. A completed
 /// planning (feedback) locks the patient against changes until it is unlocked.
 /// </summary>
 public class OrthoBackend : SolverenOrthoService.SolverenOrthoServiceBase
@@ -44,7 +44,7 @@ public class OrthoBackend : SolverenOrthoService.SolverenOrthoServiceBase
     public override Task<Empty> PushRestorativeObjects(PushRestorativeObjectsRequest request, ServerCallContext context)
     {
         Unlocked(request.Iid);
-        PatientStore.PushRestoratives(request.Iid, request.RestorativeObjects);
+        PatientStore.PushRestoratives(request.Iid, request.RestorativeObjects, request.NonMovableTeeth);
         return Task.FromResult(new Empty());
     }
 
@@ -55,10 +55,14 @@ public class OrthoBackend : SolverenOrthoService.SolverenOrthoServiceBase
         lock (patient)
         {
             patient.CompletedSteps.RemoveWhere(step => step >= request.Step);
+            patient.Alfs.Keys.Where(step => step >= request.Step).ToList().ForEach(step => patient.Alfs.Remove(step));
             if (request.Step <= OperationStep.Segmented)
                 patient.Segmentation = null;
             if (request.Step <= OperationStep.Restoratives)
+            {
                 patient.Restoratives.Clear();
+                patient.NonMovableTeeth.Clear();
+            }
             return Task.FromResult(new ResetPatientDataResponse { CompletedSteps = { patient.CompletedSteps.Select(step => new OperationStepInfo { Step = step }) } });
         }
     }
@@ -69,12 +73,13 @@ public class OrthoBackend : SolverenOrthoService.SolverenOrthoServiceBase
         await responseStream.WriteAsync(new PullFiposResponse { OperationProgress = new OperationProgress { Step = 1, StepInfo = "Planning" } });
         var segmentation = PatientStore.Segment(patient, false);
         List<RestorativeObject> restoratives;
+        HashSet<int> nonMovable;
         lock (patient)
-            restoratives = patient.Restoratives.ToList();
+            (restoratives, nonMovable) = (patient.Restoratives.ToList(), patient.NonMovableTeeth.ToHashSet());
         var teeth = Measure(segmentation.Upper.Teeth.Concat(segmentation.Lower.Teeth).Select(t => (t.ToothId.Fdi, t.MeshKey)));
         var result = new PullFiposResult { DaliVersion = "stand-in 1", RequestId = Guid.NewGuid().ToString() };
-        result.ToothTransforms.AddRange(Level(teeth, teeth));
-        result.RestorativeTransforms.AddRange(Level(Measure(restoratives.Select(r => (r.ToothId.Fdi, r.MeshKey))), teeth));
+        result.ToothTransforms.AddRange(Level(teeth, teeth, nonMovable));
+        result.RestorativeTransforms.AddRange(Level(Measure(restoratives.Select(r => (r.ToothId.Fdi, r.MeshKey))), teeth, nonMovable));
         result.MinStageCount = (int)Math.Ceiling(result.ToothTransforms.Select(t => Math.Abs(t.Transform.Matrix.Values[11])).DefaultIfEmpty(0).Max() / StageStep);
         foreach (var jaw in teeth.GroupBy(t => PatientStore.IsUpper(t.Fdi)))
         {
@@ -106,10 +111,10 @@ public class OrthoBackend : SolverenOrthoService.SolverenOrthoServiceBase
         return new ToothSize(t.Fdi, xs.Min(), xs.Max(), (zs.Min() + zs.Max()) / 2);
     }).ToList();
 
-    /// <summary> A translation of each tooth along z to the mean height of its jaw's segmented teeth. </summary>
-    static IEnumerable<ToothTransform> Level(List<ToothSize> teeth, List<ToothSize> jawTeeth) => teeth.Select(tooth =>
+    /// <summary> A translation of each tooth along z to the mean height of its jaw's segmented teeth; none for a non-movable tooth. </summary>
+    static IEnumerable<ToothTransform> Level(List<ToothSize> teeth, List<ToothSize> jawTeeth, HashSet<int> nonMovable) => teeth.Select(tooth =>
     {
-        var level = jawTeeth.Where(t => PatientStore.IsUpper(t.Fdi) == PatientStore.IsUpper(tooth.Fdi)).Select(t => t.CenterZ).DefaultIfEmpty(tooth.CenterZ).Average();
+        var level = nonMovable.Contains(tooth.Fdi) ? tooth.CenterZ : jawTeeth.Where(t => PatientStore.IsUpper(t.Fdi) == PatientStore.IsUpper(tooth.Fdi)).Select(t => t.CenterZ).DefaultIfEmpty(tooth.CenterZ).Average();
         var matrix = new Solveren.Rpc.Matrix4 { Values = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, level - tooth.CenterZ, 0, 0, 0, 1 } };
         return new ToothTransform { ToothId = new ToothNumber { Fdi = tooth.Fdi }, Transform = new Transform { Matrix = matrix } };
     });

@@ -11,7 +11,7 @@ namespace Backend;
 /// <summary>
 /// The patients of the ortho and SmileVid services, in memory, with the bite operations both protocols share:
 /// initial bite (jaw mesh keys), pushed bites (ALF files per step), segmentation (by <see cref="Segmentation"/>),
-/// renumbering and removal of teeth, restoratives and the completed steps.
+/// renumbering and removal of teeth, restoratives with the non-movable teeth and the completed steps.
 /// </summary>
 public static class PatientStore
 {
@@ -25,6 +25,7 @@ public static class PatientStore
         public SortedSet<OperationStep> CompletedSteps { get; } = new();
         public SegmentedJawPair Segmentation { get; set; }
         public List<RestorativeObject> Restoratives { get; } = new();
+        public HashSet<int> NonMovableTeeth { get; } = new();
         public bool Locked { get; set; }
     }
 
@@ -179,8 +180,8 @@ public static class PatientStore
         }
     }
 
-    /// <summary> Keeps the restoratives (their meshes must be in the mesh store) and completes the step Restoratives. </summary>
-    public static void PushRestoratives(Iid iid, IEnumerable<RestorativeObject> restoratives)
+    /// <summary> Keeps the restoratives (their meshes must be in the mesh store) and the non-movable teeth, and completes the step Restoratives. </summary>
+    public static void PushRestoratives(Iid iid, IEnumerable<RestorativeObject> restoratives, IEnumerable<ToothNumber> nonMovableTeeth)
     {
         var patient = Get(iid);
         var list = restoratives.ToList();
@@ -189,6 +190,8 @@ public static class PatientStore
         {
             patient.Restoratives.Clear();
             patient.Restoratives.AddRange(list);
+            patient.NonMovableTeeth.Clear();
+            patient.NonMovableTeeth.UnionWith(nonMovableTeeth.Select(tooth => tooth.Fdi));
             patient.CompletedSteps.Add(OperationStep.Restoratives);
         }
     }

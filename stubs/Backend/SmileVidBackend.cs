@@ -58,7 +58,7 @@ public class SmileVidBackend : SmileVidService.SmileVidServiceBase
             MeshStore.Get(request.UpperJawGingivaMeshKey);
         if (request.LowerJawGingivaMeshKey != null)
             MeshStore.Get(request.LowerJawGingivaMeshKey);
-        PatientStore.PushRestoratives(request.Iid, request.RestorativeObjects);
+        PatientStore.PushRestoratives(request.Iid, request.RestorativeObjects, request.NonMovableTeeth);
         return Task.FromResult(new Empty());
     }
 
