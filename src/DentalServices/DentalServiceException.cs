@@ -6,6 +6,8 @@ namespace DentalServices;
 /// </summary>
 public class DentalServiceException : Exception
 {
+    protected DentalServiceException()
+    { }
     public DentalServiceException(string message) : base(message)
     { }
     public DentalServiceException(Exception innerException) : base(null, innerException)

@@ -62,9 +62,6 @@ public class DentalServiceFactory : DentalServiceFactoryBase, IDentalServiceOwne
 
     public override ISmileVidService CreateSmileVidService() => RemoteSmileVidService.ForInvoker(Invoker, this);
 
-    /// <summary> The mesh cache client on the same channel (the remote services make their own for their calls). </summary>
-    internal RemoteMeshService CreateMeshService() => RemoteMeshService.ForInvoker(Invoker());
-
     /// <summary> Authorises the operation for the signed-in user under a new use case. </summary>
     public static async Task<AuthenticationContext> AuthorizeOperation(OperationId operation, ServiceRequestReason requestReason, CancellationToken cancelToken)
     {

@@ -3,6 +3,4 @@ namespace DentalServices;
 /// <summary> Sending feedback the user never sees failed; it is reported but not shown. </summary>
 public class DentalServiceHiddenUserFeedbackFailedException : DentalServiceException
 {
-    public DentalServiceHiddenUserFeedbackFailedException(string message, Exception innerException) : base(message, innerException)
-    { }
 }

@@ -47,19 +47,6 @@ public interface IAlignMidasSegmentationService : IDentalService
 
 public interface ICrownGenerationService : IDentalService
 {
-    /// <summary> Version 1: one crown for one missing tooth; results, progress and failure arrive through the callbacks. </summary>
-    Task GenerateCrown(ToothPartMesh lowerJawMesh, ToothPartMesh upperJawMesh, int missingToothId, IScanMetadata scanMetadata, object[] configSets,
-        ToothPartMesh preparationMesh, ToothPartMesh crownBottomMesh, ToothPartMesh minimumThicknessMesh,
-        IEnumerable<DentalBaseDotNet.Vec3> marginLine, string recoTypeString, string implantTypeString,
-        Solveren.Rpc.Ai.Crowngeneration.Common.CacheControl cacheControl, bool mockMode, DentalBaseDotNet.AsyncOperationWatchDog watchDog,
-        Action<string> callerGetYourUseCaseId, Func<CrownGenerationResult, Task> resultCallback,
-        Action<Tuple<int, CrownGenerationProgress, TimeSpan>> progressCallback, Func<Exception, Task> endedWithErrorOrCancelCallback);
-
-    /// <summary> Version 1: the user's feedback on the crown of one tooth. </summary>
-    Task ReportCrownGenerationFeedback(string crownGenerationRequestId, ToothPartMesh lowerJawMesh, ToothPartMesh upperJawMesh, int missingToothFdiNo,
-        object appliedConfigSet, ToothPartMesh handFinishedCrownMesh, ToothPartMesh preparationMesh, ToothPartMesh crownBottomMesh,
-        ToothPartMesh minimumThicknessMesh, DentalBaseDotNet.Vec3? occlusalAxis, DentalBaseDotNet.Vec3? mesialAxis, DentalBaseDotNet.Vec3? buccalAxis,
-        string originalUseCaseId, string originalRequestReason, string additionalFeedback, int configId, DentalBaseDotNet.Matrix4? antagonistMatrix);
 }
 
 /// <summary> Ortho planning on the backend: a patient's bites, segmentation, restoratives and FIPOS plan. </summary>

@@ -8,7 +8,7 @@ namespace Backend;
 
 /// <summary>
 /// The mesh cache service over <see cref="MeshStore"/>: pushed meshes and textures are stored under the key the client
-/// sends, found, and streamed back in chunks. An unknown key is NotFound on pull.
+/// sends, found, and the meshes streamed back in chunks (with their texture count). An unknown key is NotFound on pull.
 /// </summary>
 public class MeshBackend : MeshService.MeshServiceBase
 {
@@ -72,20 +72,6 @@ public class MeshBackend : MeshService.MeshServiceBase
             request.ImageDataPart.WriteTo(image);
         }
         return new PushTextureResponse { TextureCount = MeshStore.AddTexture(first?.MeshKey?.Hash, image.ToArray(), first?.ImageFormat ?? default) };
-    }
-
-    public override async Task PullTexture(PullTextureRequest request, IServerStreamWriter<PullTextureResponse> responseStream, ServerCallContext context)
-    {
-        var entry = MeshStore.Get(request.MeshKey);
-        (byte[] Data, ImageFormat Format) texture;
-        lock (entry.Textures)
-        {
-            if (request.TextureIndex < 0 || request.TextureIndex >= entry.Textures.Count)
-                throw new RpcException(new Status(StatusCode.NotFound, $"mesh \"{request.MeshKey.Hash}\" has no texture {request.TextureIndex}"));
-            texture = entry.Textures[request.TextureIndex];
-        }
-        for (int offset = 0; offset == 0 || offset < texture.Data.Length; offset += ChunkSize)
-            await responseStream.WriteAsync(new PullTextureResponse { ImageDataPart = Chunk(texture.Data, offset), Format = texture.Format }, context.CancellationToken);
     }
 
     static ByteString Chunk(byte[] data, int offset) => ByteString.CopyFrom(data, offset, Math.Min(ChunkSize, data.Length - offset));

@@ -59,7 +59,6 @@ namespace DentalGUIHelper
         public void Execute(object parameter) => execute(parameter);
     }
 
-    /// <summary> The CAD program's notification pop-ups: what would be shown is kept in <see cref="Shown"/> and written to Trace. </summary>
     /// <summary>
     /// A message box: it is recorded in <see cref="Shown"/> and answered with the next of <see cref="Answers"/> that the
     /// caller of the stand-in queued, else with its first option (OK).
@@ -101,6 +100,7 @@ namespace DentalGUIHelper
         }
     }
 
+    /// <summary> The CAD program's notification pop-ups: what would be shown is kept in <see cref="Shown"/> and written to Trace. </summary>
     public static class SolverenNotification
     {
         public record Notification(string Message, string Title, string IconKeyword, bool ForceShow, IReadOnlyList<DentalServices.SolverenNotificationAction> Actions, string QrCodeString);

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 namespace DentalBaseDotNet;
 
-/// <summary>The content of a native mesh: flat x,y,z vertices, flat 0-based triangle indices, the metadata blob.</summary>
+/// <summary>The host's calls into the native mesh library: counts, OBJ load, free, and a mesh's content read and written through its compressed form.</summary>
 internal static class NativeMesh
 {
     private const string DllName = "DentalBaseNative64.dll";

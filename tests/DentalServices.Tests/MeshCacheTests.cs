@@ -1,6 +1,9 @@
 using DentalData.Config;
+using DentalServices.Remote;
 using Grpc.Core;
+using Grpc.Net.Client;
 using Solveren.Rpc;
+using Solveren.Rpc.Mesh.V1;
 
 namespace DentalServices.Tests;
 
@@ -30,7 +33,7 @@ public class MeshCacheTests
     [Fact]
     public async Task JawMeshGoesThroughTheCache()
     {
-        var cache = new DentalServiceFactory().CreateMeshService();
+        var cache = new RemoteMeshService(new MeshService.MeshServiceClient(GrpcChannel.ForAddress(ApplicationSettings.CloudBackendAddress)));
         var reason = new ServiceRequestReason("test");
         var jaw = new ToothPartMesh(WriteObj(20), null);
         var other = new ToothPartMesh(WriteObj(3), null);

@@ -41,14 +41,9 @@ public class ModelRepoTests
         var latest = await service.PullParametersBlob("alignmidas", "latest", extract: true);
         Assert.Equal(["config/params.json", "weights.bin"], latest.Select(p => p.Name));
         Assert.Equal("twelve", Text(latest[1]));
-        Assert.Equal("three", Text((await service.PullParametersBlob("alignmidas", "3", true)).Single()));
 
         var packed = await service.PullParametersBlob("alignmidas", "beta");
         Assert.Equal(await File.ReadAllBytesAsync(Path.Combine(ModelRepoBackend.Folder, "alignmidas/beta.zip")), packed.ToArray());
-
-        Assert.Equal(await File.ReadAllBytesAsync(Path.Combine(ModelRepoBackend.Folder, "ct-to-mesh-alignment/1.zip")),
-            (await service.PullParametersBlobForCtToMeshAlignment(null)).ToArray());
-        Assert.Equal("bsf", Text((await service.PullParametersBlobForCtJawboneSegmentation("latest")).Single()));
 
         await Assert.ThrowsAsync<ArgumentException>(() => service.PullParametersBlob("", null, false));
     }

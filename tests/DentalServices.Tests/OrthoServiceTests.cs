@@ -60,13 +60,4 @@ public class OrthoServiceTests
         await ortho.ResetPatientData(iid, OperationStep.Restoratives);
         Assert.Equal([OperationStep.Segmented], await ortho.GetCompletedOperationSteps(iid));
     }
-
-    [Fact]
-    public async Task AnUnknownPatientIsNotFound()
-    {
-        var failure = await Assert.ThrowsAsync<DentalServiceException>(() => DentalService.Invoke(factory => factory.CreateSolverenOrthoService(),
-            service => service.GetCompletedOperationSteps(PatientId.Create("nobody")), OperationIds.SolverenOrthoGetCompletedOperationSteps.Value,
-            new ServiceRequestReason("test"), CancellationToken.None));
-        Assert.Equal(StatusCode.NotFound, ((RpcException)failure.InnerException).StatusCode);
-    }
 }

@@ -10,7 +10,6 @@ namespace DentalServices.Remote;
 internal abstract class RemoteDentalService : IDentalService
 {
     static ulong _globalUploadedKBytes, _globalDownloadedKBytes;
-    ulong _uploadedKBytes, _downloadedKBytes;
     readonly Func<CallInvoker> _invokerProvider;
 
     protected RemoteDentalService(Func<CallInvoker> invokerProvider, IDentalServiceOwner owner)
@@ -33,11 +32,6 @@ internal abstract class RemoteDentalService : IDentalService
     public KeyValuePair<string, string>[] CurrentAuthHeaders { get; set; }
     public InvocationId CurrentInvocationId { get; set; }
 
-    public ulong UploadedDataKBytes => _uploadedKBytes;
-    public ulong DownloadedDataKBytes => _downloadedKBytes;
-    public static ulong GlobalUploadedDataKBytes => _globalUploadedKBytes;
-    public static ulong GlobalDownloadedDataKBytes => _globalDownloadedKBytes;
-
     protected TClient CreateRpcClient<TClient>(Func<CallInvoker, TClient> create) => create(_invokerProvider());
 
     /// <summary> Shows what the running call works on (e.g. tooth numbers) in its row of the status monitor. </summary>
@@ -47,17 +41,9 @@ internal abstract class RemoteDentalService : IDentalService
             ServiceMethodStatusMonitorViewModel.Instance.UpdateInvocationTag(CurrentInvocationId, tag);
     }
 
-    public void StatisticsAddUploadedDataKBytes(uint kbytes)
-    {
-        Interlocked.Add(ref _uploadedKBytes, kbytes);
-        StatisticsAddUploadedDataKBytesGlobalWithoutInstance(kbytes);
-    }
+    public void StatisticsAddUploadedDataKBytes(uint kbytes) => StatisticsAddUploadedDataKBytesGlobalWithoutInstance(kbytes);
 
-    public void StatisticsAddDownloadedDataKBytes(uint kbytes)
-    {
-        Interlocked.Add(ref _downloadedKBytes, kbytes);
-        StatisticsAddDownloadedDataKBytesGlobalWithoutInstance(kbytes);
-    }
+    public void StatisticsAddDownloadedDataKBytes(uint kbytes) => StatisticsAddDownloadedDataKBytesGlobalWithoutInstance(kbytes);
 
     public static void StatisticsAddUploadedDataKBytesGlobalWithoutInstance(uint kbytes) => Interlocked.Add(ref _globalUploadedKBytes, kbytes);
     public static void StatisticsAddDownloadedDataKBytesGlobalWithoutInstance(uint kbytes) => Interlocked.Add(ref _globalDownloadedKBytes, kbytes);

@@ -93,7 +93,7 @@ namespace DentalServices.Remote
                         continue;
                     }
                 // Use dedicated mesh cache for direct single-threaded access
-                var pulledMesh = await _meshCache.PullMesh((Hash)response.Result.OutputMeshKey.Hash, cancellation, requestReason, metaCall);
+                var pulledMesh = await _meshCache.PullMesh(response.Result.OutputMeshKey.Hash, cancellation, requestReason, metaCall);
                 var outputMesh = new ToothPartMesh(pulledMesh);
                     ErrorReporting.AddSessionEventForDentalCADRPC("Finished", reason: requestReason);
 
@@ -204,7 +204,7 @@ namespace DentalServices.Remote
                 foreach (var mesh in response.Result.ToothMeshes)
                     {
                     // Use dedicated mesh cache for direct single-threaded access
-                    var pulledMesh = await _meshCache.PullMesh((Hash)mesh.MeshKey.Hash, cancellation, requestReason, metaCall);
+                    var pulledMesh = await _meshCache.PullMesh(mesh.MeshKey.Hash, cancellation, requestReason, metaCall);
                             // Dictionary.Add throws ArgumentException if two tooth meshes share an
                             // Fdi number. Meshes are pulled one at a time in the order the server
                             // listed them.

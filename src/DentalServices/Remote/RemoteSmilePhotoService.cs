@@ -8,7 +8,7 @@ namespace DentalServices.Remote;
 /// The smile-photo side of the library. The line around a restorative tooth has no call in the smile-photo protocol,
 /// so it is computed here from the tooth part's mesh and the gingiva.
 /// </summary>
-internal partial class RemoteSmilePhotoService
+internal class RemoteSmilePhotoService
 {
     /// <summary> Millimetres a vertex of the tooth part may lie from the gingiva and still be on the line. </summary>
     const double MarginTolerance = 0.5;

@@ -277,10 +277,10 @@ internal class RemoteSmileVidService : RemoteDentalService, ISmileVidService
                 DentalTypeId = restorative.DentalTypeId,
                 Axes = new LocalToothAxes
                 {
-                    Center = ToRpcVec3(restorative.Center),
-                    Mesial = ToRpcVec3(restorative.AxisMesial),
-                    Occlusal = ToRpcVec3(restorative.AxisOcclusal),
-                    Labial = ToRpcVec3(restorative.AxisLabial)
+                    Center = Util.ConvertVec3(restorative.Center),
+                    Mesial = Util.ConvertVec3(restorative.AxisMesial),
+                    Occlusal = Util.ConvertVec3(restorative.AxisOcclusal),
+                    Labial = Util.ConvertVec3(restorative.AxisLabial)
                 }
             });
         }
@@ -295,8 +295,6 @@ internal class RemoteSmileVidService : RemoteDentalService, ISmileVidService
         await _client.PushRestorativeObjectsAsync(request, Util.GenerateMetadata(authHeaders), Util.RpcDeadline(), cancellationToken);
         LogResult(requestReason);
     }
-
-    private static Solveren.Rpc.Vec3 ToRpcVec3(DentalBaseDotNet.Vec3 vec) => new() { X = (float)vec.x, Y = (float)vec.y, Z = (float)vec.z };
 
     public async Task ChangeToothNumbers(PatientId iid, IReadOnlyDictionary<int, int> toothNumberRemapping, OperationStep step = OperationStep.Segmented)
     {

@@ -14,7 +14,7 @@ public record Hash(string Value)
 
     public MeshKey ToMeshKey() => new() { Hash = Value };
 
-    public static explicit operator Hash(string value) => new(value);
+    public static implicit operator Hash(string value) => new(value);
 
     public static explicit operator string(Hash hash) => hash?.Value;
 

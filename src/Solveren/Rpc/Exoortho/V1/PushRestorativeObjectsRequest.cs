@@ -94,12 +94,12 @@ public sealed class PushRestorativeObjectsRequest : pb::IMessage<PushRestorative
 
   /// <summary>Field number for the "non_movable_teeth" field.</summary>
   public const int NonMovableTeethFieldNumber = 3;
-  private static readonly pb::FieldCodec<global::Solveren.Rpc.ToothNumber> _repeated_nonMovableTeeth_codec
-      = pb::FieldCodec.ForMessage(26, global::Solveren.Rpc.ToothNumber.Parser);
-  private readonly pbc::RepeatedField<global::Solveren.Rpc.ToothNumber> nonMovableTeeth_ = new pbc::RepeatedField<global::Solveren.Rpc.ToothNumber>();
+  private static readonly pb::FieldCodec<global::Solveren.Rpc.Exoortho.V1.ToothNumber> _repeated_nonMovableTeeth_codec
+      = pb::FieldCodec.ForMessage(26, global::Solveren.Rpc.Exoortho.V1.ToothNumber.Parser);
+  private readonly pbc::RepeatedField<global::Solveren.Rpc.Exoortho.V1.ToothNumber> nonMovableTeeth_ = new pbc::RepeatedField<global::Solveren.Rpc.Exoortho.V1.ToothNumber>();
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public pbc::RepeatedField<global::Solveren.Rpc.ToothNumber> NonMovableTeeth {
+  public pbc::RepeatedField<global::Solveren.Rpc.Exoortho.V1.ToothNumber> NonMovableTeeth {
     get { return nonMovableTeeth_; }
   }
 
@@ -157,23 +157,23 @@ public sealed class PushRestorativeObjectsRequest : pb::IMessage<PushRestorative
 
   /// <summary>Field number for the "attachment_placement_restricted_teeth" field.</summary>
   public const int AttachmentPlacementRestrictedTeethFieldNumber = 8;
-  private static readonly pb::FieldCodec<global::Solveren.Rpc.ToothNumber> _repeated_attachmentPlacementRestrictedTeeth_codec
-      = pb::FieldCodec.ForMessage(66, global::Solveren.Rpc.ToothNumber.Parser);
-  private readonly pbc::RepeatedField<global::Solveren.Rpc.ToothNumber> attachmentPlacementRestrictedTeeth_ = new pbc::RepeatedField<global::Solveren.Rpc.ToothNumber>();
+  private static readonly pb::FieldCodec<global::Solveren.Rpc.Exoortho.V1.ToothNumber> _repeated_attachmentPlacementRestrictedTeeth_codec
+      = pb::FieldCodec.ForMessage(66, global::Solveren.Rpc.Exoortho.V1.ToothNumber.Parser);
+  private readonly pbc::RepeatedField<global::Solveren.Rpc.Exoortho.V1.ToothNumber> attachmentPlacementRestrictedTeeth_ = new pbc::RepeatedField<global::Solveren.Rpc.Exoortho.V1.ToothNumber>();
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public pbc::RepeatedField<global::Solveren.Rpc.ToothNumber> AttachmentPlacementRestrictedTeeth {
+  public pbc::RepeatedField<global::Solveren.Rpc.Exoortho.V1.ToothNumber> AttachmentPlacementRestrictedTeeth {
     get { return attachmentPlacementRestrictedTeeth_; }
   }
 
   /// <summary>Field number for the "teeth_to_restore" field.</summary>
   public const int TeethToRestoreFieldNumber = 9;
-  private static readonly pb::FieldCodec<global::Solveren.Rpc.ToothNumber> _repeated_teethToRestore_codec
-      = pb::FieldCodec.ForMessage(74, global::Solveren.Rpc.ToothNumber.Parser);
-  private readonly pbc::RepeatedField<global::Solveren.Rpc.ToothNumber> teethToRestore_ = new pbc::RepeatedField<global::Solveren.Rpc.ToothNumber>();
+  private static readonly pb::FieldCodec<global::Solveren.Rpc.Exoortho.V1.ToothNumber> _repeated_teethToRestore_codec
+      = pb::FieldCodec.ForMessage(74, global::Solveren.Rpc.Exoortho.V1.ToothNumber.Parser);
+  private readonly pbc::RepeatedField<global::Solveren.Rpc.Exoortho.V1.ToothNumber> teethToRestore_ = new pbc::RepeatedField<global::Solveren.Rpc.Exoortho.V1.ToothNumber>();
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-  public pbc::RepeatedField<global::Solveren.Rpc.ToothNumber> TeethToRestore {
+  public pbc::RepeatedField<global::Solveren.Rpc.Exoortho.V1.ToothNumber> TeethToRestore {
     get { return teethToRestore_; }
   }
 
