@@ -2,7 +2,6 @@ using DentalData.Config;
 using DentalServices.Remote;
 using Grpc.Core;
 using Grpc.Net.Client;
-using Solveren.Rpc;
 using Solveren.Rpc.Mesh.V1;
 
 namespace DentalServices.Tests;
@@ -53,7 +52,7 @@ public class MeshCacheTests
         await cache.ReplaceMesh(other.MeshPtr, key, CancellationToken.None, reason, null);
         Assert.Equal((441, 800), (other.VertexCount, other.TriangleCount));
 
-        var unknown = await Assert.ThrowsAsync<RpcException>(() => cache.PullMesh((Hash)new string('0', 64), CancellationToken.None, reason, null));
+        var unknown = await Assert.ThrowsAsync<RpcException>(() => cache.PullMesh(new string('0', 64), CancellationToken.None, reason, null));
         Assert.Equal(StatusCode.NotFound, unknown.StatusCode);
         jaw.DeleteAndFreeMeshPtr();
         other.DeleteAndFreeMeshPtr();

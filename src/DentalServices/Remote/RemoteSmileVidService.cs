@@ -124,8 +124,8 @@ internal class RemoteSmileVidService : RemoteDentalService, ISmileVidService
             var result = response.Result;
             if (result.LowerJawMeshKey != null && result.UpperJawMeshKey != null)
             {
-                var lowerJaw = await _meshCache.PullMesh((Hash)result.LowerJawMeshKey.Hash, cancellationToken, requestReason, authHeaders);
-                var upperJaw = await _meshCache.PullMesh((Hash)result.UpperJawMeshKey.Hash, cancellationToken, requestReason, authHeaders);
+                var lowerJaw = await _meshCache.PullMesh(result.LowerJawMeshKey.Hash, cancellationToken, requestReason, authHeaders);
+                var upperJaw = await _meshCache.PullMesh(result.UpperJawMeshKey.Hash, cancellationToken, requestReason, authHeaders);
                 LogResult(requestReason);
                 return PullBiteResult.Create(new ToothPartMesh(upperJaw), new ToothPartMesh(lowerJaw));
             }

@@ -22,7 +22,7 @@ internal static partial class Util
     {
         var restoratives = new Dictionary<int, ToothPartMesh>();
         foreach (var tooth in new[] { jawPair?.Upper, jawPair?.Lower }.Where(jaw => jaw != null).SelectMany(jaw => jaw.Teeth))
-            restoratives.Add(tooth.ToothId.Fdi, new ToothPartMesh(await meshCache.PullMesh((Solveren.Rpc.Hash)tooth.MeshKey.Hash, cancellationToken, requestReason, authHeaders)));
+            restoratives.Add(tooth.ToothId.Fdi, new ToothPartMesh(await meshCache.PullMesh(tooth.MeshKey.Hash, cancellationToken, requestReason, authHeaders)));
         return restoratives;
     }
 }

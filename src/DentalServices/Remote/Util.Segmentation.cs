@@ -19,12 +19,12 @@ internal static partial class Util
             ErrorReporting.AddSessionEventForDentalCADRPC($"ConvertJaw({name}, Teeth={jaw.Teeth.Count})", useCaseId: useCaseId, requestReason: requestReason?.ToSessionEventString());
             var jawScan = string.IsNullOrEmpty(jaw.JawScanMeshKey?.Hash)
                 ? null
-                : new ToothPartMesh(await meshCache.PullMesh((Solveren.Rpc.Hash)jaw.JawScanMeshKey.Hash, cancellationToken, requestReason, authHeaders));
+                : new ToothPartMesh(await meshCache.PullMesh(jaw.JawScanMeshKey.Hash, cancellationToken, requestReason, authHeaders));
             var teeth = new Dictionary<int, ToothPartMesh>();
             var axes = new Dictionary<int, ToothAxes>();
             foreach (var tooth in jaw.Teeth)
             {
-                teeth.Add(tooth.ToothId.Fdi, new ToothPartMesh(await meshCache.PullMesh((Solveren.Rpc.Hash)tooth.MeshKey.Hash, cancellationToken, requestReason, authHeaders)));
+                teeth.Add(tooth.ToothId.Fdi, new ToothPartMesh(await meshCache.PullMesh(tooth.MeshKey.Hash, cancellationToken, requestReason, authHeaders)));
                 axes.Add(tooth.ToothId.Fdi, new ToothAxes(ToVec3(tooth.AxisOcclusal), ToVec3(tooth.AxisMesial)));
             }
             return new SegmentedJaw(jawScan, teeth, axes);
