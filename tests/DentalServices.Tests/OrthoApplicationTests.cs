@@ -41,6 +41,7 @@ public class OrthoApplicationTests
             [12] = Gap(OrthoGapMode.LeaveSpecific),
             [21] = Gap(OrthoGapMode.Keep, 2.0),
             [14] = Gap(OrthoGapMode.Close),
+            [15] = Gap(OrthoGapMode.Close),
         });
 
         Assert.Equal(2, restrictions.Count);

@@ -77,7 +77,7 @@ namespace DentalServices.Application
                     RxTooth = rxTooth.Value,
                     Tooth = teeth.FirstOrDefault(tooth => tooth.ToothNumber == rxTooth.Key)
                 })
-                .Where(toothPair => HasBothNeighbors(toothPair.Tooth))
+                .Where(toothPair => toothPair.Tooth != null && HasBothNeighbors(toothPair.Tooth))
                 .Select(toothPair =>
                 {
                     Tooth tooth = toothPair.Tooth;
