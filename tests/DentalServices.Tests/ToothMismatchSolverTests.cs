@@ -43,6 +43,7 @@ public class ToothMismatchSolverTests
         Assert.True(solver.TryResolveToothNumberMismatches(out var suggestions));
         Assert.Equal("14>13, 15>14, 17 deleted", Text(suggestions));
         Assert.False(solver.HasToothNumberMismatches);
+        Assert.False(new BoundingBoxBasedSolver([], new() { [11] = Box(0) }).TryResolveToothNumberMismatches(out _));
     }
 
     [Fact]

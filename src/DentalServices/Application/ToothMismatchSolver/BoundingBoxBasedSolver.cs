@@ -141,7 +141,7 @@ public class BoundingBoxBasedSolver : IToothMismatchResolutionService
     public bool TryResolveToothNumberMismatches(out List<SwitchToothNumberInstruction> switchSuggestions)
     {
         switchSuggestions = [];
-        if (_doubleTeeth.Any())
+        if (_doubleTeeth.Any() || (_midasBoundingBoxes.Any() && !_dentalCadBoundingBoxes.Any()))
             return false;
         Dictionary<int, double> distances = new();
         var keysToRemove = new List<int>();
@@ -149,7 +149,7 @@ public class BoundingBoxBasedSolver : IToothMismatchResolutionService
         {
             distances.Clear();
             // Distances go to every DentalCad box, not only unmatched ones. An empty DentalCad
-            // dictionary makes First() throw.
+            // dictionary returns false before this loop.
             _dentalCadBoundingBoxes.ForEach(box => distances.Add(box.Key, box.Value.Center.distanceTo(midasBoundingBox.Value.Center)));
             distances = distances.OrderBy(distance => distance.Value).ToDictionary(dist => dist.Key, dist => dist.Value);
             if (midasBoundingBox.Key ==
