@@ -231,6 +231,9 @@ namespace DentalServices
                             }
 
                             ToothPartMesh toothPartMeshReadyForCrownGen = null;
+                            ToothPartMesh toothPartMeshCrownPreparation = null;
+                            ToothPartMesh toothPartMeshCrownBottom = null;
+                            ToothPartMesh toothPartMeshMinThickness = null;
                             try
                             {
                                 string crownUseCaseId = p.GetMeshData_String("CloudCrownGenerationServiceUseCaseId");
@@ -252,6 +255,9 @@ namespace DentalServices
                                 // This mesh is freed in the finally block below on every path,
                                 // including skips by continue.
                                 toothPartMeshReadyForCrownGen = ToothPartMesh.FromToothPart(p);
+                                toothPartMeshCrownPreparation = toothPartCrownPreparation != null ? ToothPartMesh.FromToothPart(toothPartCrownPreparation) : null;
+                                toothPartMeshCrownBottom = toothPartCrownBottom != null ? ToothPartMesh.FromToothPart(toothPartCrownBottom) : null;
+                                toothPartMeshMinThickness = toothPartMinThickness != null ? ToothPartMesh.FromToothPart(toothPartMinThickness) : null;
 
                                 // Times are UTC and use the invariant culture, so the reason
                                 // string does not vary with the machine's locale. The original
@@ -414,9 +420,9 @@ namespace DentalServices
                                             toothHolder.ToothNumber,
                                             config,
                                             toothPartMeshReadyForCrownGen,
-                                            toothPartCrownPreparation != null ? ToothPartMesh.FromToothPart(toothPartCrownPreparation) : null,
-                                            toothPartCrownBottom != null ? ToothPartMesh.FromToothPart(toothPartCrownBottom) : null,
-                                            toothPartMinThickness != null ? ToothPartMesh.FromToothPart(toothPartMinThickness) : null,
+                                            toothPartMeshCrownPreparation,
+                                            toothPartMeshCrownBottom,
+                                            toothPartMeshMinThickness,
                                             toothPartReadyForCrownGen_axisO,
                                             toothPartReadyForCrownGen_axisM,
                                             null,
@@ -454,9 +460,9 @@ namespace DentalServices
                                                 rtTooth.ToothNumber,
                                                 configSetStr,
                                                 toothPartMeshReadyForCrownGen,
-                                                toothPartCrownPreparation != null ? ToothPartMesh.FromToothPart(toothPartCrownPreparation) : null,
-                                                toothPartCrownBottom != null ? ToothPartMesh.FromToothPart(toothPartCrownBottom) : null,
-                                                toothPartMinThickness != null ? ToothPartMesh.FromToothPart(toothPartMinThickness) : null,
+                                                toothPartMeshCrownPreparation,
+                                                toothPartMeshCrownBottom,
+                                                toothPartMeshMinThickness,
                                                 toothPartReadyForCrownGen_axisO,
                                                 toothPartReadyForCrownGen_axisM,
                                                 null,
@@ -496,6 +502,9 @@ namespace DentalServices
                             finally
                             {
                                 toothPartMeshReadyForCrownGen?.DeleteAndFreeMeshPtr(null);
+                                toothPartMeshCrownPreparation?.DeleteAndFreeMeshPtr(null);
+                                toothPartMeshCrownBottom?.DeleteAndFreeMeshPtr(null);
+                                toothPartMeshMinThickness?.DeleteAndFreeMeshPtr(null);
                             }
                         }
                     }
