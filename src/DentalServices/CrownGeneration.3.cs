@@ -147,7 +147,7 @@ namespace DentalServices
             {
                 // The task's exception takes precedence. An explicit exception is wrapped so that
                 // InnerExceptions checks treat both sources the same way.
-                var exception = r.Task.Exception;
+                var exception = r.Task?.Exception;
                 if (exception == null && failedWithThisException != null)
                 {
                     exception = new AggregateException(failedWithThisException);
@@ -166,12 +166,12 @@ namespace DentalServices
                         // A task that is no longer enqueued and whose watchdog is already
                         // cancelling returns silently. The first ignored result cancels the
                         // watchdog and logs the event once.
-                        if (r.WatchDog.CancellationPending)
+                        if (r.WatchDog?.CancellationPending == true)
                         {
                             return false;
                         }
 
-                        r.WatchDog.CancelAsync();
+                        r.WatchDog?.CancelAsync();
                         ErrorReporting.AddSessionEvent(sessionEventString + $", Status=Ignored{sessionEventStringDetails})");
                         return false;
                     }
@@ -289,7 +289,7 @@ namespace DentalServices
                                     // stored matrix and is skipped.
                                     marginLineFromAIPart.MatrixToWorld = Matrix4.Identity;
                                     var scanData = r.JawScanOfToothInScene;
-                                    var scanDataMatrix = scanData.GetMeshData_Matrix4("LoadToothPartMatrix") ?? scanData.GetMeshData_Matrix4("DentalProjectFileReaderIdentityMatrix") ?? Matrix4.Zero;
+                                    var scanDataMatrix = scanData?.GetMeshData_Matrix4("LoadToothPartMatrix") ?? scanData?.GetMeshData_Matrix4("DentalProjectFileReaderIdentityMatrix") ?? Matrix4.Zero;
                                     var scanDataInverseMatrix = Matrix4.Identity;
                                     if (r.RunningInScanDataCoordinateSystem)
                                     {
@@ -298,7 +298,7 @@ namespace DentalServices
                                             marginLineFromAIPart.MatrixToWorld = scanDataMatrix;
                                         }
                                     }
-                                    else
+                                    else if (scanData != null)
                                     {
                                         // Outside the scan coordinate system, the inverse of load
                                         // matrix times scan world matrix is kept. It is stored at
@@ -432,11 +432,11 @@ namespace DentalServices
                         ToothPartMesh.ToothPartCopyMeshFromIntPtr(tooth, res.OutputMesh.MeshPtr);
                     }
 
-                    // An empty mesh is disposed and detached from the output, so the result does
-                    // not keep referring to a disposed part.
-                    if (tooth.TriangleCount == 0)
+                    // An empty or missing mesh is disposed and detached from the output, so the
+                    // result does not keep referring to a disposed part.
+                    if (tooth == null || tooth.IsDisposedViewerObject || tooth.TriangleCount == 0)
                     {
-                        tooth.Dispose();
+                        tooth?.Dispose();
                         res.OutputMesh.ToothPart = null;
 
                         ErrorReporting.AddSessionEvent(sessionEventString + $", Status=WithoutResult{sessionEventStringDetails})");
@@ -459,7 +459,7 @@ namespace DentalServices
                     }
                     ErrorReporting.AddSessionEvent(sessionEventString + $", Status=WithResult{sessionEventStringDetails})");
                     var scanDataOfTooth = r.JawScanOfToothInScene;
-                    var scanDataMatrix = scanDataOfTooth.GetMeshData_Matrix4("LoadToothPartMatrix") ?? scanDataOfTooth.GetMeshData_Matrix4("DentalProjectFileReaderIdentityMatrix") ?? Matrix4.Zero;
+                    var scanDataMatrix = scanDataOfTooth?.GetMeshData_Matrix4("LoadToothPartMatrix") ?? scanDataOfTooth?.GetMeshData_Matrix4("DentalProjectFileReaderIdentityMatrix") ?? Matrix4.Zero;
                     var scanDataInverseMatrix = Matrix4.Identity;
                     // Same coordinate handling as for the margin, except the load matrix
                     // multiplies the crown's matrix instead of replacing it.
@@ -470,7 +470,7 @@ namespace DentalServices
                             tooth.MatrixToWorld *= scanDataMatrix;
                         }
                     }
-                    else
+                    else if (scanDataOfTooth != null)
                     {
                         scanDataInverseMatrix = (scanDataMatrix * scanDataOfTooth.MatrixToWorld).Inverse();
                     }
