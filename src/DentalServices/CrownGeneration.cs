@@ -97,7 +97,7 @@ namespace DentalServices
                         ErrorReporting.AddSessionEvent(
                             $"CrownGenerationFindExistingJobsWaitingForTask(ToothNumbers={information.ToothNumbers}, StartTimeUtc={information.st.ToString(LogDateTimeFormat, System.Globalization.CultureInfo.InvariantCulture)}, FeatureFlags=\"{information.crownGenerationFeatureFlagString}\", CacheControl={information.cacheControl}, StartCrownGenerationFlags={information.startCrownGenerationFlags}, RequestReason={information.RequestReason?.ToSessionEventString()}, CaseLabels=\"{crownGenerationCaseLabels}\")");
 
-                        jobResults = await task.Value;
+                        jobResults = await task.Value ?? Array.Empty<CrownGenerationResult>();
                     }
 
                     // Both the watchdog and the token are checked after the download, because
