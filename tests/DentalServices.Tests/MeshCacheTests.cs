@@ -44,6 +44,7 @@ public class MeshCacheTests
         var keys = await cache.PutAll([jaw, other], CancellationToken.None, reason, null);
         Assert.Equal(key, keys[jaw]);
         Assert.NotEqual(key, keys[other]);
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => cache.PutAll([jaw], new CancellationToken(true), reason, null));
 
         var pulled = new ToothPartMesh(await cache.PullMesh(key, CancellationToken.None, reason, null));
         Assert.Equal((441, 800), (pulled.VertexCount, pulled.TriangleCount));

@@ -271,7 +271,7 @@ internal class RemoteMeshService {
             return null;
         }
         
-        await Parallel.ForEachAsync(meshes, async (m, c) => {
+        await Parallel.ForEachAsync(meshes, cancellationToken, async (m, c) => {
             var hash = await Put(m, c, requestReason, authHeaders);
             // The lock is needed because Dictionary is not safe for concurrent writes from the
             // parallel bodies.
